@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class ImmunityManager : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class StringLocalizator : MonoBehaviour {
+    Text textField;
+
+    public string token;
+
+    static LanguageCode currentLocalization;
+
+    void Awake() {
+        textField = GetComponent<Text>();
+        UpdateLocalization();
+        Subscribe();
+    }
+
+    void OnDisable() {
+        UnSubscribe();
+    }
+
+    void UpdateLocalization() {
+        currentLocalization = SA_Singleton<LocalizationConfig>.Instance.currentLocalization;
+        string buff = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(token);
+
+        if(buff != " ") {
+            textField.text = buff;
+        }
+    }
+
+    void Subscribe() {
+        LocalizationConfig.OnLocalizationChanged += UpdateLocalization;
+    }
+
+    void UnSubscribe() {
+        LocalizationConfig.OnLocalizationChanged -= UpdateLocalization;
+    }
+
+}
