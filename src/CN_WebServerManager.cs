@@ -56,7 +56,7 @@ public class CN_WebServerManager : NonMonoSingleton<CN_WebServerManager> {
 
     }
 
-    public static void HandlePackageError(CN_RequestResult RequestResult) {
+    public static void HandlePackageError(WS_RequestResult RequestResult) {
 
         Debug.LogError("CN_WebServer Log: Package " + RequestResult.Package.Id + " Failed");
 

@@ -6,6 +6,9 @@ public class LandingSceneController : SA_Singleton<LandingSceneController>
 {
     [SerializeField] private GameObject loadingConfigIndication;
 
+    // Set once the first scene has opened; later scene loads fade the loader screen in and out.
+    public bool isInit;
+
     private void Awake()
     {
         DontDestroyOnLoad(this.gameObject);

@@ -1,0 +1,9 @@
+public enum BoostCompareType
+{
+    Bullet,
+    MoveSpeed,
+    FireRate,
+    Damage,
+    Multiplier,
+    Health
+}

@@ -1,0 +1,7 @@
+public enum BulletType
+{
+    Normal,
+    Fire,
+    Ice,
+    Cure
+}

@@ -1,0 +1,11 @@
+public enum DropType
+{
+    HealthRegain,
+    MoveSpeedP,
+    DamagePerHitP,
+    FireRateP,
+    BulletIceDrop,
+    BulletFireDrop,
+    BulletCureDrop,
+    FireBoltsCount
+}

@@ -1,0 +1,6 @@
+public interface ICharacterAnimating
+{
+    void MoveAnimation(float velocity);
+    void AttackAnimation();
+    void ReceiveDamageAnimation();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IWeapon
+{
+    bool TryToShoot(Ray ray);
+}

@@ -1,0 +1,5 @@
+public enum LeaderboardFilter_OverPeople
+{
+    Friends,
+    All
+}

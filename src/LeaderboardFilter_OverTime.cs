@@ -1,0 +1,5 @@
+public enum LeaderboardFilter_OverTime
+{
+    Daily,
+    AllTime
+}

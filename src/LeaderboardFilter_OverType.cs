@@ -1,0 +1,7 @@
+public enum LeaderboardFilter_OverType
+{
+    Score,
+    Bees,
+    Kills,
+    Time
+}

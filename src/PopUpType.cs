@@ -1,0 +1,6 @@
+public enum PopUpType
+{
+    RateUs,
+    Share,
+    InviteFriends
+}

@@ -1,0 +1,6 @@
+public enum WS_RequestStatus
+{
+    Success,
+    Failed,
+    Timeout
+}

@@ -1,0 +1,125 @@
+// Stand-in for the engine's Component, Behaviour and MonoBehaviour: messages, Invoke and
+// coroutines run through EngineHost.
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal bool awoken;
+        internal bool started;
+        internal bool enableCalled;
+
+        public GameObject gameObject { get; internal set; }
+
+        public Transform transform { get { return gameObject.transform; } }
+
+        public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
+
+        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
+
+        public bool CompareTag(string value) { return gameObject.tag == value; }
+
+        public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
+
+        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
+
+        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
+
+        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
+
+        public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
+
+        public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
+    }
+
+    public class Behaviour : Component
+    {
+        private bool _enabled = true;
+
+        public bool enabled
+        {
+            get { return _enabled; }
+            set
+            {
+                if (_enabled == value) return;
+                _enabled = value;
+                EngineHost.OnEnabledChanged(this);
+            }
+        }
+
+        public bool isActiveAndEnabled { get { return _enabled && gameObject.activeInHierarchy; } }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine, null); }
+
+        public Coroutine StartCoroutine(string methodName)
+        {
+            IEnumerator routine = (IEnumerator)EngineHost.Call(this, methodName, null, false);
+            return EngineHost.StartCoroutine(this, routine, methodName);
+        }
+
+        public void StopCoroutine(Coroutine routine) { EngineHost.StopCoroutines(this, c => c == routine); }
+
+        public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(this, c => c.routine == routine); }
+
+        public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, c => c.methodName == methodName); }
+
+        public void StopAllCoroutines() { EngineHost.StopCoroutines(this, c => true); }
+
+        public void Invoke(string methodName, float time) { EngineHost.Invoke(this, methodName, time); }
+
+        public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
+
+        public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
+
+        public bool IsInvoking(string methodName) { return EngineHost.IsInvoking(this, methodName); }
+    }
+
+    public class YieldInstruction { }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal MonoBehaviour owner;
+        internal IEnumerator routine;
+        internal string methodName;
+        internal object waitingOn;
+        internal float resumeAt;
+        internal int lastFrame;
+        internal bool done;
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal float seconds;
+
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current { get { return null; } }
+
+        public bool MoveNext() { return keepWaiting; }
+
+        public void Reset() { }
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get; internal set; }
+
+        public float progress { get { return isDone ? 1f : 0f; } }
+
+        public bool allowSceneActivation = true;
+    }
+}
