@@ -69,7 +69,7 @@ public static class TestGame
         foreach (Type type in typeof(PlayerData).Assembly.GetTypes()) yield return type;
         foreach (Type type in typeof(PluginHost).Assembly.GetTypes())
         {
-            if (type.Namespace == null || !type.Namespace.StartsWith("UnityEngine")) yield return type;
+            if ((type.Namespace == null || !type.Namespace.StartsWith("UnityEngine")) && type != typeof(GameServer)) yield return type;
         }
     }
 
