@@ -149,7 +149,8 @@ public class LevelScoreInfo : MonoBehaviour {
     }
 
     private void LoadLevel(string levelName) {
-        bool isDayConfigValid = SA_Singleton<DaysConfig>.Instance.IsDayConfigValid(ID);
+        // Level ID plays day ID - 1.
+        bool isDayConfigValid = SA_Singleton<DaysConfig>.Instance.IsDayConfigValid(ID - 1);
 
         if (isDayConfigValid) {
             SA_Singleton<LevelLoader>.Instance.StartLoadLevel(levelName);

@@ -8,9 +8,11 @@ public class MapPlayerStatsUIController : MonoBehaviour
     public Text PointsText;
 
     private void Awake() {
+        ST_WebServerManager.OnPlayerStatsSaved += HandleOnPlayerStatsSaved;
     }
 
     void OnDisable() {
+        ST_WebServerManager.OnPlayerStatsSaved -= HandleOnPlayerStatsSaved;
     }
 
     private void HandleOnPlayerStatsSaved(bool res) {

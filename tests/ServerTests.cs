@@ -21,7 +21,7 @@ public class ServerTests : IDisposable
     public void Dispose()
     {
         GameServer.Stop();
-        TestGame.Reset();
+        TestGame.Finish();
     }
 
     [Fact]
@@ -47,7 +47,8 @@ public class ServerTests : IDisposable
         PlayerData.Instance.SaveProgress(6, 80, 2, 4, 30);
         new GameObject("Landing").AddComponent<LandingSceneController>();
 
-        Assert.True(TestGame.WaitFor(() => ST_WebServerManager.PlayerSavesPlayable && !PlayerData.Instance.LevelStats[6].CachedLocally));
+        Assert.True(TestGame.WaitFor(() => ST_WebServerManager.PlayerSavesPlayable && !PlayerData.Instance.LevelStats[6].CachedLocally
+            && PlayerData.Instance.Player.CharactersTemplates.ContainsKey(2)));
         LevelStatsTemplate level = PlayerData.Instance.LevelStats[2];
         Assert.Equal(new[] { 300, 5, 10, 40 }, new[] { level.Score, level.Bees, level.Kills, level.Time });
         Assert.Equal(2, PlayerData.Instance.Player.CharactersTemplates[2].Level);

@@ -15,7 +15,7 @@ public class StartTests : IDisposable
 
     public void Dispose()
     {
-        TestGame.Reset();
+        TestGame.Finish();
     }
 
     [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -32,6 +33,50 @@ public static class TestGame
         }
         foreach (KeyValuePair<FieldInfo, object> field in _initialStatics) field.Key.SetValue(null, field.Value);
         CN_WebServer.ServerAddress = "http://127.0.0.1:9/";
+    }
+
+    /// <summary>Runs the first scene until it has opened the main menu.</summary>
+    public static void StartGame()
+    {
+        LandingSceneController landing = new GameObject("LandingSceneController").AddComponent<LandingSceneController>();
+        Assert.True(EngineHost.RunUntil(() => landing.isInit, 100));
+    }
+
+    /// <summary>Builds these objects whenever the scene opens, as the scene file would hold them.</summary>
+    public static void OnScene(string sceneName, params string[] objects)
+    {
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            if (scene.name == sceneName)
+            {
+                foreach (string json in objects) Build(json);
+            }
+        };
+    }
+
+    /// <summary>Loads a scene through the game's loader and waits until it has faded out.</summary>
+    public static void LoadScene(string name)
+    {
+        bool loaded = false;
+        Action onLoaded = () => loaded = true;
+        LevelLoader.OnSceneLoaded += onLoaded;
+        LevelLoader.Instance.StartLoadLevel(name);
+        Assert.True(EngineHost.RunUntil(() => loaded, 200));
+        LevelLoader.OnSceneLoaded -= onLoaded;
+    }
+
+    /// <summary>Prefab JSON written with single quotes.</summary>
+    public static GameObject Build(string json)
+    {
+        return EngineHost.Build(json.Replace('\'', '"'));
+    }
+
+    /// <summary>What every test does last: no script threw along the way.</summary>
+    public static void Finish()
+    {
+        Exception[] errors = EngineHost.Errors.ToArray();
+        Reset();
+        Assert.Empty(errors);
     }
 
     public static void LoadConfigs()

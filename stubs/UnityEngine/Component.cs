@@ -38,20 +38,20 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        private bool _enabled = true;
+        private bool m_Enabled = true;
 
         public bool enabled
         {
-            get { return _enabled; }
+            get { return m_Enabled; }
             set
             {
-                if (_enabled == value) return;
-                _enabled = value;
+                if (m_Enabled == value) return;
+                m_Enabled = value;
                 EngineHost.OnEnabledChanged(this);
             }
         }
 
-        public bool isActiveAndEnabled { get { return _enabled && gameObject.activeInHierarchy; } }
+        public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour

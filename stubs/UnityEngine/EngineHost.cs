@@ -70,6 +70,7 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             Resources.Reset();
             Physics.Reset();
+            AudioListener.volume = 1f;
             SceneManager.Reset();
             clock.Restart();
         }

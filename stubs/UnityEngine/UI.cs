@@ -1,6 +1,7 @@
 // Stand-in for the engine's UI (UnityEngine.UI), its events (UnityEngine.Events) and the pointer
 // interfaces of its event system (UnityEngine.EventSystems): state holders whose changes raise
-// their events, as the engine's do; nothing is drawn.
+// their events (listeners added in code, and calls saved with a prefab), as the engine's do;
+// nothing is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -11,7 +12,28 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public class UnityEvent
+    /// <summary>A listener saved with a scene or prefab: a message (with an optional fixed argument) sent to an object.</summary>
+    [Serializable]
+    public class PersistentCall
+    {
+        public GameObject target;
+        public string method;
+        public object argument;
+    }
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [SerializeField] private PersistentCall[] m_Calls = new PersistentCall[0];
+
+        protected void InvokePersistent()
+        {
+            foreach (PersistentCall call in m_Calls) call.target.SendMessage(call.method, call.argument);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
     {
         private readonly List<UnityAction> listeners = new List<UnityAction>();
 
@@ -23,11 +45,13 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (UnityAction call in listeners.ToArray()) call();
         }
     }
 
-    public class UnityEvent<T0>
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
     {
         private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
@@ -39,6 +63,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent();
             foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0);
         }
     }
@@ -69,6 +94,7 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
+        [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
 
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
@@ -76,6 +102,7 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
+        [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
 
         public ToggleGroup group;
@@ -110,6 +137,7 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
+        [Serializable]
         public class SliderEvent : UnityEvent<float> { }
 
         public float minValue;
