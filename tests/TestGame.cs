@@ -33,6 +33,7 @@ public static class TestGame
         }
         foreach (KeyValuePair<FieldInfo, object> field in _initialStatics) field.Key.SetValue(null, field.Value);
         CN_WebServer.ServerAddress = "http://127.0.0.1:9/";
+        UnityEngine.Random.InitState(1);
     }
 
     /// <summary>Runs the first scene until it has opened the main menu.</summary>
@@ -63,6 +64,7 @@ public static class TestGame
         LevelLoader.Instance.StartLoadLevel(name);
         Assert.True(EngineHost.RunUntil(() => loaded, 200));
         LevelLoader.OnSceneLoaded -= onLoaded;
+        EngineHost.Step(2);
     }
 
     /// <summary>Prefab JSON written with single quotes.</summary>
