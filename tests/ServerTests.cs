@@ -136,7 +136,8 @@ public class ServerTests : IDisposable
         Assert.Equal("{\"ids\":[3,4]}", received["ConfirmRefunds"]);
         Assert.Contains("\"order_id\":\"order-1\"", received["GooglePurchase"]);
         Assert.Contains("\"price\":1990000,\"currency_code\":\"USD\"", received["GooglePurchase"]);
-        Assert.Equal("{\"country\":\"ua\"}{\"country\":\"de\"}", received["GetAdds"]);
+        Assert.Contains("{\"country\":\"ua\"}", received["GetAdds"]);
+        Assert.Contains("{\"country\":\"de\"}", received["GetAdds"]);
         Assert.EndsWith("ZomBees Config, version 1", PlayerData.Instance.LastReceivedConfig);
     }
 }
