@@ -21,6 +21,11 @@ public class StatsManager : MonoBehaviour
 
 	void Start()
 	{
+		if(writeStats)
+		{
+			srF = new StreamWriter(Path.Combine(Application.persistentDataPath, FPSname));
+			srP = new StreamWriter(Path.Combine(Application.persistentDataPath, POOLname));
+		}
 		timeleft = updateInterval;
 		for(int i = 0; i < 8; i++)
 		{

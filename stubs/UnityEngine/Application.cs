@@ -2,6 +2,7 @@
 // SceneManager: state that the host sets or reads through EngineHost.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -15,7 +16,7 @@ namespace UnityEngine
 
         public static RuntimePlatform platform { get { return EngineHost.Platform; } }
 
-        public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
+        public static string persistentDataPath { get { return Directory.CreateDirectory(EngineHost.PersistentDataPath).FullName; } }
 
         public static string loadedLevelName { get { return EngineHost.activeScene; } }
 
