@@ -6,9 +6,9 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
+    public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, Android }
 
-    public enum KeyCode { None, Escape, Space, LeftShift, X, Z }
+    public enum KeyCode { LeftShift, X, Z }
 
     public static class Application
     {
@@ -39,25 +39,19 @@ namespace UnityEngine
         public static float timeScale = 1f;
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeSinceLevelLoad { get; internal set; }
-        public static int frameCount { get; private set; }
-        public static float fixedDeltaTime { get { return 0.02f; } }
         public static float realtimeSinceStartup { get { return EngineHost.RealTime; } }
 
         internal static void Reset()
         {
             timeScale = 1f;
-            time = deltaTime = unscaledTime = unscaledDeltaTime = timeSinceLevelLoad = 0f;
-            frameCount = 0;
+            time = deltaTime = unscaledDeltaTime = timeSinceLevelLoad = 0f;
         }
 
         internal static void BeginFrame(float step)
         {
-            frameCount++;
             unscaledDeltaTime = step;
-            unscaledTime += step;
             deltaTime = step * timeScale;
             time += deltaTime;
             timeSinceLevelLoad += deltaTime;
@@ -71,8 +65,6 @@ namespace UnityEngine
         public static void LogWarning(object message) { EngineHost.Write("Warning: " + message); }
 
         public static void LogError(object message) { EngineHost.Write("Error: " + message); }
-
-        public static void LogException(Exception exception) { EngineHost.Report(exception); }
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
 
@@ -165,8 +157,6 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         public static Scene GetActiveScene() { return new Scene { name = EngineHost.activeScene }; }
-
-        public static void LoadScene(string sceneName) { Application.LoadLevel(sceneName); }
 
         internal static void RaiseLoaded(string name)
         {

@@ -77,8 +77,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
 
         public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
-
-        public bool IsInvoking(string methodName) { return EngineHost.IsInvoking(this, methodName); }
     }
 
     public class YieldInstruction { }
@@ -119,7 +117,5 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
 
         public float progress { get { return isDone ? 1f : 0f; } }
-
-        public bool allowSceneActivation = true;
     }
 }

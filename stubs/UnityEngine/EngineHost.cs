@@ -140,7 +140,7 @@ namespace UnityEngine
             }
         }
 
-        public static void SendToAll(string message, object value)
+        private static void SendToAll(string message, object value)
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
             {
@@ -417,11 +417,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour mb, string name)
         {
             invokes.RemoveAll(i => i.Key == mb && (name == null || i.Value.Key == name));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string name)
-        {
-            return invokes.Exists(i => i.Key == mb && i.Value.Key == name);
         }
 
         private static void RunInvokes()

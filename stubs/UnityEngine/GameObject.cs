@@ -136,14 +136,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in EngineHost.Objects())
-            {
-                if (go.tag == tag && go.activeInHierarchy) return go;
-            }
-            return null;
-        }
     }
 }

@@ -169,7 +169,6 @@ namespace UnityEngine
         public float distance { get; internal set; }
         public Vector3 point { get; internal set; }
         public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public class Collision
@@ -177,7 +176,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public static class Physics
@@ -306,8 +304,6 @@ namespace UnityEngine
     public class NavMeshAgent : Behaviour
     {
         public float speed = 3.5f;
-        public float stoppingDistance;
-        public bool updateRotation = true;
         private bool hasPath;
 
         public Vector3 destination { get; private set; }
@@ -317,8 +313,6 @@ namespace UnityEngine
         public bool isOnNavMesh { get { return enabled && gameObject.activeInHierarchy; } }
 
         public Vector3 velocity { get; private set; }
-
-        public float remainingDistance { get { return hasPath ? (destination - transform.position).magnitude : 0f; } }
 
         public bool SetDestination(Vector3 target)
         {
@@ -342,11 +336,11 @@ namespace UnityEngine
             if (!enabled || isStopped || !hasPath) return;
             Vector3 offset = destination - transform.position;
             offset.y = 0f;
-            if (offset.magnitude <= Mathf.Max(stoppingDistance, 0.01f)) return;
+            if (offset.magnitude <= 0.01f) return;
             Vector3 step = Vector3.ClampMagnitude(offset, speed * dt);
             transform.position += step;
             velocity = step / dt;
-            if (updateRotation) transform.forward = offset;
+            transform.forward = offset;
         }
     }
 }

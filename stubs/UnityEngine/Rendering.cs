@@ -74,11 +74,6 @@ namespace UnityEngine
 
         public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
 
-        public Texture GetTexture(string propertyName)
-        {
-            Texture texture;
-            return textures.TryGetValue(propertyName, out texture) ? texture : null;
-        }
     }
 
     public class Renderer : Behaviour
@@ -115,8 +110,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
-        public bool loop;
 
         /// <summary>Not the engine's API: every clip this source played, in order.</summary>
         public readonly List<AudioClip> Played = new List<AudioClip>();
@@ -177,13 +170,8 @@ namespace UnityEngine
 
     public class Animation : AnimatedBehaviour
     {
-        public string playing { get; private set; }
-
-        public bool isPlaying { get { return playing != null; } }
-
         public bool Play(string animation)
         {
-            playing = animation;
             Schedule(animation);
             return true;
         }
@@ -202,8 +190,6 @@ namespace UnityEngine
             Triggers.Add(name);
             Schedule(name);
         }
-
-        public void ResetTrigger(string name) { }
 
         public void SetBool(string name, bool value)
         {

@@ -1,11 +1,10 @@
 // Stand-in for the engine's Transform and RectTransform: a local position, rotation and scale
 // under a parent; world values are worked out through the parents.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         private Vector3 _localPosition;
         private Quaternion _localRotation = Quaternion.identity;
@@ -18,8 +17,6 @@ namespace UnityEngine
         public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
 
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
-
-        public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { _localRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -45,13 +42,9 @@ namespace UnityEngine
 
         public Transform parent { get { return _parent; } set { SetParent(value, true); } }
 
-        public Transform root { get { return _parent == null ? this : _parent.root; } }
-
         public int childCount { get { return children.Count; } }
 
         public Transform GetChild(int index) { return children[index]; }
-
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         public Transform Find(string path)
         {
@@ -99,8 +92,6 @@ namespace UnityEngine
             position = point + turn * (position - point);
             rotation = turn * rotation;
         }
-
-        public void LookAt(Transform target) { forward = target.position - position; }
     }
 
     public class RectTransform : Transform

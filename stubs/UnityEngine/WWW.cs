@@ -39,7 +39,6 @@ namespace UnityEngine
         public string error { get; private set; }
         public byte[] bytes { get; private set; }
         public string text { get { return bytes == null ? string.Empty : Encoding.UTF8.GetString(bytes); } }
-        public float progress { get { return _isDone ? 1f : 0f; } }
 
         public Texture2D texture
         {
