@@ -251,13 +251,14 @@ namespace UnityEngine
         private static void Contacts()
         {
             List<Collider> colliders = Colliders(-1);
+            Rigidbody[] bodies = colliders.ConvertAll(c => c.attachedRigidbody).ToArray();
             HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
             for (int i = 0; i < colliders.Count; i++)
             {
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    Rigidbody ra = bodies[i], rb = bodies[j];
                     if (a.gameObject == b.gameObject || (ra != null && ra == rb)) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (!trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
