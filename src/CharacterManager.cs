@@ -275,6 +275,7 @@ public class CharacterManager : MonoBehaviour
         if (current_char_id == 1)
         {
             _leftArrowGameObject.SetActive(false);
+            _rightArrowGameObject.SetActive(SA_Singleton<CharactersConfig>.Instance.GetCountOFCharacters() > 1);
         }
         else
         {

@@ -246,6 +246,7 @@ public class CharacterStatsInfoController : MonoBehaviour
 		if( current_char_id == 1 )
 		{
 			_leftArrowGameObject.SetActive( false );
+			_rightArrowGameObject.SetActive( SA_Singleton<CharactersConfig>.Instance.GetCountOFCharacters() > 1 );
 			return;
 		}
 		else

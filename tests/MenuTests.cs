@@ -88,6 +88,7 @@ public class MenuTests : IDisposable
         Assert.False(Get<Transform>("Menu/Right").gameObject.activeSelf);
 
         manager.ChangeCharacterInstantly(-1);
+        Assert.True(Get<Transform>("Menu/Right").gameObject.activeSelf);
         Get<MainMenuController>("Menu").OnStartClick();
         Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LevelMap", 200));
         Assert.Equal(1, PlayerPrefs.GetInt("PlayerCharacterID"));
@@ -313,6 +314,9 @@ public class MenuTests : IDisposable
         Assert.True(Get<Transform>("Stats/Buy").gameObject.activeSelf);
         Assert.False(Get<Button>("Stats/Set").interactable);
         Assert.False(Get<Transform>("Stats/Right").gameObject.activeSelf);
+        stats.LeftArrowClick();
+        Assert.True(Get<Transform>("Stats/Right").gameObject.activeSelf);
+        stats.RightArrowClick();
 
         PlayerData.Instance.Player.UnlockCharacter(2);
         TestGame.Run(0.2f);
