@@ -187,6 +187,7 @@ public class BeeController : MonoBehaviour, ICharacter, IDamageSystem, IWeapon, 
 		fire_range = Camera.main.ScreenToWorldPoint( new Vector3( 0, Screen.height/2, 0 ) ).magnitude;
         
 		GameOverController.OnGameRestored += Reborn;
+		PlayerData.OnBoostsUpdated += UpdateAllStats;
 	}
 
 	void OnDisable ()
@@ -194,6 +195,7 @@ public class BeeController : MonoBehaviour, ICharacter, IDamageSystem, IWeapon, 
 		StopAllCoroutines();
 
 		GameOverController.OnGameRestored -= Reborn;
+		PlayerData.OnBoostsUpdated -= UpdateAllStats;
 	}
 
 	void Update()

@@ -85,7 +85,7 @@ public class TutorialTests : IDisposable
     {
         Scene(Quests);
         TestGame.StartGame();
-        PlayerData.Instance.TryAddStaticBoost(DropType.DamagePerHitP, 2f, DateTime.Now, false);
+        PlayerData.Instance.TryAddDynamicBoost(DropType.DamagePerHitP, 2f, DateTime.Now, false);
         TestGame.LoadScene("Tutorial");
         ControlManager controls = ControlManager.Instance;
 
