@@ -114,6 +114,12 @@ public class StartTests : IDisposable
         Assert.Equal("LevelScene2", Application.loadedLevelName);
         Assert.False(LevelLoader.Instance.IsLevelLoading);
         Assert.Null(UnityEngine.Object.FindObjectOfType<LoaderScreen>());
+
+        LevelLoader.Instance.StartLoadLevel("LevelMap");
+        Assert.True(EngineHost.RunUntil(() => !LevelLoader.Instance.IsLevelLoading, 200));
+        TestGame.Run(0.2f);
+        LevelLoader.Instance.StartLoadLevel("Level3");
+        Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LevelScene1" && !LevelLoader.Instance.IsLevelLoading, 200));
     }
 
     [Fact]

@@ -172,6 +172,10 @@ namespace UnityEngine
     {
         public bool Play(string animation)
         {
+            foreach (AnimationMessage m in messages)
+            {
+                if (m.state != animation) Cancel(m.state);
+            }
             Schedule(animation);
             return true;
         }
