@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// [boards]: the leaderboards screen, the popups between scenes, the analytics and the small
+/// The leaderboards screen, the popups between scenes, the analytics and the small
 /// components.
 /// </summary>
 public class BoardsTests : IDisposable

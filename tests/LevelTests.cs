@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// [level]: a level scene (Level.json: camera, managers, controls, spawn points, pools, UI), played
+/// A level scene (Level.json: camera, managers, controls, spawn points, pools, UI), played
 /// through the bee's joysticks.
 /// </summary>
 public class LevelTests : IDisposable

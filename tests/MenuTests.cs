@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// [menus]: the main menu, the shop, ads, the level map, the character stats screen, the messages
+/// The main menu, the shop, ads, the level map, the character stats screen, the messages
 /// on the map, localization and the player's stats.
 /// </summary>
 public class MenuTests : IDisposable

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// [server]: the client, the server stand-in and the sync of progress.
+/// The client, the server stand-in and the sync of progress.
 /// </summary>
 public class ServerTests : IDisposable
 {

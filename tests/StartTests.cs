@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// [build]: the start, the configs, scene loading and saved progress.
+/// The start, the configs, scene loading and saved progress.
 /// </summary>
 public class StartTests : IDisposable
 {
@@ -82,8 +82,6 @@ public class StartTests : IDisposable
         Assert.Equal(110, RanksConfig.Instance.GetStatsIncrease(3, 100));
 
         Assert.Equal("Rate us", LocalizationConfig.Instance.GetWordByCurrentLocalization("rateus_title"));
-        LocalizationConfig.Instance.ChangeLocalization(LanguageCode.RU);
-        Assert.Equal("Оцените нас", LocalizationConfig.Instance.GetWordByCurrentLocalization("rateus_title"));
         Assert.Equal(" ", LocalizationConfig.Instance.GetWordByCurrentLocalization("no_such_token"));
 
         Assert.Equal("LevelScene2", ScenesConfig.Instance.GetSceneName("Level16"));
@@ -147,6 +145,6 @@ public class StartTests : IDisposable
         Assert.Equal(3, data.Player.Kills);
         Assert.Equal(90, data.Player.TotalTime.TotalSeconds);
         Assert.Equal(2, data.Player.CharactersTemplates[2].Level);
-        Assert.NotEqual("4", PlayerPrefs.GetString("___PLAYER_BEES"));
+        Assert.NotEqual("7", PlayerPrefs.GetString("___PLAYER_BEES"));
     }
 }

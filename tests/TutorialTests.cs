@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// [tutorial]: the level scene with the tutorial's quests, panels, pointers and message tokens.
+/// The level scene with the tutorial's quests, panels, pointers and message tokens.
 /// </summary>
 public class TutorialTests : IDisposable
 {
