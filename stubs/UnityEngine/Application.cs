@@ -73,32 +73,20 @@ namespace UnityEngine
 
     public static class Input
     {
-        private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
-
         public static Vector3 mousePosition;
 
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
+        /// <summary>No key is held: the host plays through the UI.</summary>
+        public static bool GetKey(KeyCode key) { return false; }
 
-        public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key); }
-
-        /// <summary>Not the engine's API: the host holds a key down or lets it go.</summary>
-        public static void SetKey(KeyCode key, bool down)
-        {
-            if (down && held.Add(key)) pressed.Add(key);
-            if (!down) held.Remove(key);
-        }
+        public static bool GetKeyDown(KeyCode key) { return false; }
 
         internal static void EndFrame()
         {
-            pressed.Clear();
             GUI.clicked.Clear();
         }
 
         internal static void Reset()
         {
-            held.Clear();
-            pressed.Clear();
             GUI.clicked.Clear();
             mousePosition = Vector3.zero;
         }

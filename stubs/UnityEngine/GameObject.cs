@@ -47,8 +47,6 @@ namespace UnityEngine
             EngineHost.OnActiveChanged(this, wasActive);
         }
 
-        public bool CompareTag(string value) { return tag == value; }
-
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public Component AddComponent(Type type)

@@ -5,7 +5,7 @@ namespace UnityEngine
     {
         private int _mask;
 
-        public int value { get { return _mask; } set { _mask = value; } }
+        public int value { get { return _mask; } }
 
         public static implicit operator int(LayerMask mask) { return mask._mask; }
 
