@@ -54,6 +54,8 @@ public class BoardsTests : IDisposable
         Get<Toggle>("Leaderboards(Clone)/Filters/People/All").isOn = true;
         Assert.Equal(new[] { "1", "Player", "730" }, Row(1));
         Assert.False(Get<Transform>("Leaderboards(Clone)/Rows/Row2").gameObject.activeSelf);
+        Get<Toggle>("Leaderboards(Clone)/Filters/Type/Bees").isOn = true;
+        Assert.Equal("8", Row(1)[2]);
         Get<Toggle>("Leaderboards(Clone)/Filters/Type/Time").isOn = true;
         Assert.Equal("61", Row(1)[2]);
         Get<Toggle>("Leaderboards(Clone)/Filters/Time/AllTime").isOn = true;
