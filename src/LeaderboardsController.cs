@@ -413,9 +413,14 @@ public class LeaderboardsController : SA_Singleton<LeaderboardsController>
             }
             Debug.Log("UpdateLeaderboardUI");
             UpdateLeaderboardUI(res.Leaderboard.GetScoresList(UM_TimeSpan.ALL_TIME, _collectionType));
+            if (res.Leaderboard.GetScoresList(UM_TimeSpan.ALL_TIME, _collectionType).Count == 0)
+            {
+                _cachedLeaderboards[_collectionType].Remove(_currentLeaderBoardID);
+            }
         }
         else if (res.Error != null)
         {
+            _cachedLeaderboards[_collectionType].Remove(_currentLeaderBoardID);
             Debug.Log("Score submission failed: " + res.Error.Code + " / " + res.Error.Description);
         }
         else

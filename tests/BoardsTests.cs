@@ -43,6 +43,7 @@ public class BoardsTests : IDisposable
         Assert.True(Get<Transform>("Leaderboards(Clone)/AndroidConnect").gameObject.activeSelf);
         Get<Button>("Leaderboards(Clone)/AndroidConnect").onClick.Invoke();
         Assert.True(service.IsConnected);
+        Get<Toggle>("Leaderboards(Clone)/Filters/People/All").isOn = true;
         service.SubmitScore("All Time Score", 1500000);
         service.SubmitScore("All Time Kills", 2345);
         service.SubmitScore("Daily Challenge Time", 61000);
@@ -51,9 +52,10 @@ public class BoardsTests : IDisposable
         LeaderboardsController.Instance.Show();
         Assert.False(Get<Transform>("Leaderboards(Clone)/AndroidConnect").gameObject.activeSelf);
 
-        Get<Toggle>("Leaderboards(Clone)/Filters/People/All").isOn = true;
         Assert.Equal(new[] { "1", "Player", "730" }, Row(1));
         Assert.False(Get<Transform>("Leaderboards(Clone)/Rows/Row2").gameObject.activeSelf);
+        Get<Toggle>("Leaderboards(Clone)/Filters/People/Friends").isOn = true;
+        Assert.Equal("730", Row(1)[2]);
         Get<Toggle>("Leaderboards(Clone)/Filters/Type/Bees").isOn = true;
         Assert.Equal("8", Row(1)[2]);
         Get<Toggle>("Leaderboards(Clone)/Filters/Type/Time").isOn = true;
