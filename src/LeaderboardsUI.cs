@@ -97,7 +97,7 @@ public class LeaderboardsUI : MonoBehaviour
         for (int i = 0; i < _playersScoreTemplates.Count; i++)
         {
             Debug.Log("SETSCORES()");
-            if (i < results.Count)
+            if (i < results.Count && results[i] != null)
             {
                 if (type == LeaderboardFilter_OverType.Time)
                 {

@@ -39,11 +39,11 @@ public class PlayerScoreLeaderboardTemplate : MonoBehaviour
         _isAvatarSeted = false;
         if (type == LeaderboardFilter_OverType.Time)
         {
-            Debug.Log("Set UI for " + score.Player.Name + " with score " + score.LongScore);
+            Debug.Log("Set UI for " + (score.Player != null ? score.Player.Name : "null") + " with score " + score.LongScore);
         }
         else
         {
-            Debug.Log("Set UI for " + score.Player.Name + " with score " + score.TimeScore);
+            Debug.Log("Set UI for " + (score.Player != null ? score.Player.Name : "null") + " with score " + score.TimeScore);
         }
 
         if ((score != null) && (!score.IsValid) || (score.LongScore <= 0) || (score.TimeScore == System.TimeSpan.Zero))

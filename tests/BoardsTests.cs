@@ -69,6 +69,8 @@ public class BoardsTests : IDisposable
         service.SubmitScore("All Time Score", 2000000);
         Get<Toggle>("Leaderboards(Clone)/Filters/Type/Score").isOn = true;
         Assert.Equal("1.5M", Row(1)[2]);
+        Get<LeaderboardsUI>("Leaderboards(Clone)").SetScores(new List<UM_Score> { null, new UM_Score(null, "All Time Score", 50, 2), new UM_Score(service.Player, "All Time Score", 40, 3) }, LeaderboardFilter_OverType.Score);
+        Assert.Equal(new[] { "3", "Player", "40" }, Row(3));
         LeaderboardsController.Instance.Hide();
         Assert.Equal(new[] { "FadeIn", "FadeOut", "FadeIn", "FadeOut" }, Get<Animator>("Leaderboards(Clone)").Triggers.ToArray());
 
