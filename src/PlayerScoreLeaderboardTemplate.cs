@@ -25,7 +25,7 @@ public class PlayerScoreLeaderboardTemplate : MonoBehaviour
     {
         if (!_isAvatarSeted && _player != null && _player.SmallPhoto != null)
         {
-            _playerAvatar.sprite = Sprite.Create(_player.SmallPhoto, _playerAvatar.sprite.rect, _playerAvatar.sprite.pivot);
+            _playerAvatar.sprite = Sprite.Create(_player.SmallPhoto, new Rect(0, 0, _player.SmallPhoto.width, _player.SmallPhoto.height), new Vector2(0.5f, 0.5f));
             _isAvatarSeted = true;
         }
         else if (!_isAvatarSeted && _defaultSprite != null)
@@ -64,7 +64,7 @@ public class PlayerScoreLeaderboardTemplate : MonoBehaviour
         if(_playerRank != null) _playerRank.text = score.Rank.ToString();
         if (_playerAvatar != null && score.Player.SmallPhoto != null)
         {
-            _playerAvatar.sprite = Sprite.Create(score.Player.SmallPhoto, _playerAvatar.sprite.rect, _playerAvatar.sprite.pivot);
+            _playerAvatar.sprite = Sprite.Create(score.Player.SmallPhoto, new Rect(0, 0, score.Player.SmallPhoto.width, score.Player.SmallPhoto.height), new Vector2(0.5f, 0.5f));
         }
         if (_playerName != null) _playerName.text = score.Player.Name;
         if (_playerScore != null)

@@ -69,8 +69,15 @@ public class BoardsTests : IDisposable
         service.SubmitScore("All Time Score", 2000000);
         Get<Toggle>("Leaderboards(Clone)/Filters/Type/Score").isOn = true;
         Assert.Equal("1.5M", Row(1)[2]);
-        Get<LeaderboardsUI>("Leaderboards(Clone)").SetScores(new List<UM_Score> { null, new UM_Score(null, "All Time Score", 50, 2), new UM_Score(service.Player, "All Time Score", 40, 3) }, LeaderboardFilter_OverType.Score);
-        Assert.Equal(new[] { "3", "Player", "40" }, Row(3));
+        UM_Player ann = new UM_Player("ann", "Ann");
+        LeaderboardsUI ui = Get<LeaderboardsUI>("Leaderboards(Clone)");
+        ui.SetScores(new List<UM_Score> { null, new UM_Score(null, "All Time Score", 50, 2), new UM_Score(ann, "All Time Score", 40, 3) }, LeaderboardFilter_OverType.Score);
+        Assert.Equal(new[] { "3", "Ann", "40" }, Row(3));
+        ann.SmallPhoto = new Texture2D(96, 96);
+        EngineHost.Step();
+        Assert.Equal(96f, Get<Image>("Leaderboards(Clone)/Rows/Row3/Avatar").sprite.rect.width);
+        ui.SetScore(new UM_Score(ann, "All Time Score", 30, 20), 10, LeaderboardFilter_OverType.Score);
+        Assert.Equal(96f, Get<Image>("Leaderboards(Clone)/Rows/Row4/Avatar").sprite.rect.width);
         LeaderboardsController.Instance.Hide();
         Assert.Equal(new[] { "FadeIn", "FadeOut", "FadeIn", "FadeOut" }, Get<Animator>("Leaderboards(Clone)").Triggers.ToArray());
 
