@@ -37,7 +37,7 @@ public class StatsManager : MonoBehaviour
 	void Update()
 	{
 		timeleft -= Time.deltaTime;
-		accum += Time.timeScale / Time.deltaTime;
+		accum += 1f / Time.unscaledDeltaTime;
 		++frames;
 		
 		if(writeStats)
