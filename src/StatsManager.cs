@@ -48,7 +48,7 @@ public class StatsManager : MonoBehaviour
 
 	}
 
-	void OnDisable()
+	void OnDestroy()
 	{
 		if(writeStats)
 		{

@@ -192,6 +192,8 @@ public class BoardsTests : IDisposable
             "{'name':'Dust','active':false,'components':[{'type':'ParticleSystem'},{'type':'PooledParticle'}]}]}");
         ThirdPersonCameraFollow.Instance.SetTarget(target.transform);
         EngineHost.Step();
+        scene.GetComponent<StatsManager>().enabled = false;
+        scene.GetComponent<StatsManager>().enabled = true;
         scene.GetComponent<PlayClipOneShot>().Play();
         scene.transform.Find("Dust").gameObject.SetActive(true);
         bool dustPlaying = scene.transform.Find("Dust").GetComponent<ParticleSystem>().isPlaying;
