@@ -80,6 +80,8 @@ public class PopUpsController : SA_Singleton<PopUpsController>
 		LevelLoader.OnSceneLoaded -= CheckSharePopUpShow;
 		LevelLoader.OnSceneLoaded -= CheckInviteFriends;
 
+		UM_GameServiceManager.OnPlayerConnected -= LoadFriendsList;
+
 		ZomBeesPlayer.OnLevelUp -= OnLevelUpHandler;
 	}
 
