@@ -232,7 +232,14 @@ public class LeaderboardsUI : MonoBehaviour
     private void ChoosePlatformButton()
     {
         HideConnectButton();
-        _androidConnectButton.gameObject.SetActive(true);
+        if (Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            _iphoneConnectButton.gameObject.SetActive(true);
+        }
+        else
+        {
+            _androidConnectButton.gameObject.SetActive(true);
+        }
     }
 
     private void HideConnectButton()
