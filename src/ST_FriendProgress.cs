@@ -19,7 +19,7 @@ public class ST_FriendProgress  {
 
 	private string ConvertGoogleScoreToTime(long score) {
 		TimeSpan time = TimeSpan.FromMilliseconds(score);
-		string timeFormated = string.Format("{0:D2}:{1:D2}:{2:D2}", time.Minutes, time.Seconds, time.Milliseconds);
+		string timeFormated = string.Format("{0:D2}:{1:D2}:{2:D3}", (int)time.TotalMinutes, time.Seconds, time.Milliseconds);
 		return timeFormated;
 	}
 }
