@@ -51,6 +51,13 @@ public class CharacterLevelUpBoardController : MonoBehaviour
 	{
 		int playerLevel = SA_Singleton<PlayerData>.Instance.Player.Level;
 
+		// The top rank has no next one, so its bar stays full.
+		if( playerLevel >= SA_Singleton<RanksConfig>.Instance.Ranks.Count )
+		{
+			_experienceBarImage.fillAmount = 1f;
+			return;
+		}
+
 		uint playerPoints = SA_Singleton<PlayerData>.Instance.Player.Points;
 		
 		uint playerPointsPrev = SA_Singleton<RanksConfig>.Instance.GetPointsByLevel( playerLevel );

@@ -28,8 +28,8 @@ public class RanksConfig : SA_Singleton<RanksConfig> {
 	public int UpdateLevel(uint currentPoints, int currentLevel) {
         int newLevel = currentLevel;
 
-        if (currentPoints >= _Ranks[currentLevel + 1].Points) {
-            for (int i = currentLevel + 1; i < _Ranks.Count; i++) {
+        if (currentLevel < _Ranks.Count && currentPoints >= _Ranks[currentLevel + 1].Points) {
+            for (int i = currentLevel + 1; i <= _Ranks.Count; i++) {
                 if (currentPoints >= _Ranks[i].Points) {
                     newLevel = i;
                 } else {
@@ -47,7 +47,7 @@ public class RanksConfig : SA_Singleton<RanksConfig> {
 
         if (currentPoints >= _Ranks[2].Points)
         {
-            for (int i = 2; i < _Ranks.Count; i++)
+            for (int i = 2; i <= _Ranks.Count; i++)
             {
                 if (currentPoints >= _Ranks[i].Points)
                 {

@@ -398,5 +398,9 @@ public class MenuTests : IDisposable
         Assert.Equal("2", Get<Text>("Stats/Rank").text);
         Assert.Equal(0.2f, Get<Image>("Stats/Bar").fillAmount, 3);
         Assert.Equal(new[] { "4", "2", "400" }, new[] { Get<Text>("Stats/Bees").text, Get<Text>("Stats/Level").text, Get<Text>("Stats/Points").text });
+
+        player.UpdateStats(15000, 0, 0, 0);
+        Assert.Equal("10", Get<Text>("Stats/Rank").text);
+        Assert.Equal(1f, Get<Image>("Stats/Bar").fillAmount);
     }
 }

@@ -79,6 +79,9 @@ public class StartTests : IDisposable
         Assert.Equal(2, RanksConfig.Instance.UpdateLevel(300));
         Assert.Equal(2, RanksConfig.Instance.UpdateLevel(799, 2));
         Assert.Equal(4, RanksConfig.Instance.UpdateLevel(1500, 2));
+        Assert.Equal(10, RanksConfig.Instance.UpdateLevel(15000));
+        Assert.Equal(10, RanksConfig.Instance.UpdateLevel(15000, 9));
+        Assert.Equal(10, RanksConfig.Instance.UpdateLevel(20000, 10));
         Assert.Equal(110, RanksConfig.Instance.GetStatsIncrease(3, 100));
 
         Assert.Equal("Rate us", LocalizationConfig.Instance.GetWordByCurrentLocalization("rateus_title"));
