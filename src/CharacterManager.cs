@@ -144,7 +144,7 @@ public class CharacterManager : MonoBehaviour
             isCharacterChanged = false;
 
             if ((side >= 0 && current_char_id + side <= characters.Length) ||
-                (side < 0 && current_char_id + side >= 0))
+                (side < 0 && current_char_id + side >= 1))
             {
                 // characters is 0-based while ids start at 1, so id 3 lives at index 2.
                 if (characters[current_char_id - 1] != null)
@@ -313,7 +313,7 @@ public class CharacterManager : MonoBehaviour
         yield return new WaitForSeconds(0.1f);
         if (characters[id - 1] == null)
         {
-            CharacterTemplate template = new CharacterTemplate(SA_Singleton<CharactersConfig>.Instance.GetCharacterTemplate(current_char_id));
+            CharacterTemplate template = new CharacterTemplate(SA_Singleton<CharactersConfig>.Instance.GetCharacterTemplate(id));
             // The menu loads "<id>Preview" from Resources/Player/, and gameplay loads "<id>".
             string char_name = _isCharacterMenu ? template.id + "Preview" : template.id;
             // The position is set on the loaded prefab so that the instance created below starts
@@ -331,6 +331,8 @@ public class CharacterManager : MonoBehaviour
             characters[id-1] = Instantiate(prefab) as GameObject;
             characters[id-1].transform.parent = transform;
             characters[id-1].name = template.id;
+            // The selection may have moved on during the delay.
+            characters[id-1].SetActive(id == current_char_id);
 
             // Gameplay only: health and gun damage are scaled by RanksConfig for the level before
             // the controller receives them.

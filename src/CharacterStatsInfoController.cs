@@ -145,7 +145,7 @@ public class CharacterStatsInfoController : MonoBehaviour
 		{
 			isCharacterChanged = false;
 			
-			if( (side >= 0 && current_char_id + side <= charactersCount) || (side < 0 && current_char_id + side >= 0))
+			if( (side >= 0 && current_char_id + side <= charactersCount) || (side < 0 && current_char_id + side >= 1))
 			{
 				if(characters.ContainsKey(current_char_id))
 					characters[current_char_id].SetActive(false);
@@ -279,9 +279,9 @@ public class CharacterStatsInfoController : MonoBehaviour
 		
 		yield return new WaitForSeconds( 0.1f );
 		
-		if( !characters.ContainsKey( current_char_id ) )
+		if( !characters.ContainsKey( id ) )
 		{			
-			CharacterTemplate characterTemplate = new CharacterTemplate(SA_Singleton<CharactersConfig>.Instance.GetCharacterTemplate( current_char_id ));
+			CharacterTemplate characterTemplate = new CharacterTemplate(SA_Singleton<CharactersConfig>.Instance.GetCharacterTemplate( id ));
 			string char_name = characterTemplate.id + "Preview";
 			GameObject prefab = Resources.Load(path + char_name) as GameObject;
 			
@@ -299,10 +299,11 @@ public class CharacterStatsInfoController : MonoBehaviour
 			characters.Add(id, character);
 			characters[id].transform.parent = transform;
 			characters[id].name = characterTemplate.id;
+			characters[id].SetActive( id == current_char_id );
 
 		}
 		
-		currentCharacter = characters[current_char_id];
+		characters.TryGetValue( current_char_id, out currentCharacter );
 		isCharacterChanged = true;
 		
 		if(isShow == false)

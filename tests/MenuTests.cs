@@ -89,6 +89,14 @@ public class MenuTests : IDisposable
 
         manager.ChangeCharacterInstantly(-1);
         Assert.True(Get<Transform>("Menu/Right").gameObject.activeSelf);
+        manager.ChangeCharacterInstantly(-1);
+        Assert.Equal("Worker", Get<Text>("Menu/Name").text);
+        PlayerData.Instance.Player.UnlockCharacter(2);
+        manager.ChangeCharacterInstantly(1);
+        manager.ChangeCharacterInstantly(-1);
+        TestGame.Run(0.2f);
+        Assert.True(Get<Transform>("Menu/Worker").gameObject.activeSelf);
+        Assert.False(Get<Transform>("Menu/Warrior").gameObject.activeSelf);
         Get<MainMenuController>("Menu").OnStartClick();
         Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LevelMap", 200));
         Assert.Equal(1, PlayerPrefs.GetInt("PlayerCharacterID"));
@@ -304,6 +312,11 @@ public class MenuTests : IDisposable
             .GetComponent<CharacterStatsInfoController>();
 
         stats.Show();
+        stats.RightArrowClick();
+        TestGame.Run(0.2f);
+        Assert.False(Get<Transform>("Stats/Worker").gameObject.activeSelf);
+        stats.LeftArrowClick();
+        stats.LeftArrowClick();
         TestGame.Run(0.2f);
         Assert.True(Get<Transform>("Stats/Worker").gameObject.activeSelf);
         Assert.Equal(new[] { "Worker", "1", "10", "100", "5.0", "120.0", "20.0" }, new[] { Get<Text>("Stats/Name").text, Get<Text>("Stats/Level").text,
