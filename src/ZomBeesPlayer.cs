@@ -108,6 +108,7 @@ public class ZomBeesPlayer
 
     public void MergeTypes(int[] types)
     {
+        availableCharactersCount = types.Length;
         foreach(var cTemplate in _charactersTemplates.Values)
         {
             bool ava = false;
@@ -117,13 +118,15 @@ public class ZomBeesPlayer
                 {
                     ava = true;
                 }
-                else
-                {
-                    ST_WebServerManager.LoadPlayerStats(i);
-                }
+            }
+            // ST_WebServerManager loads each type the server lists; a character only this device
+            // has is loaded as well, so MergePlayerStats sends its stats up when they are ahead.
+            if (!ava)
+            {
+                ST_WebServerManager.LoadPlayerStats(cTemplate.Type);
+                availableCharactersCount++;
             }
         }
-        availableCharactersCount = types.Length;
     }
 
     public void MergePlayerStats(int type, int id, int level, int bees, uint points, int lastPlayerLevel)

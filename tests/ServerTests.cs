@@ -52,6 +52,7 @@ public class ServerTests : IDisposable
         LevelStatsTemplate level = PlayerData.Instance.LevelStats[2];
         Assert.Equal(new[] { 300, 5, 10, 40 }, new[] { level.Score, level.Bees, level.Kills, level.Time });
         Assert.Equal(2, PlayerData.Instance.Player.CharactersTemplates[2].Level);
+        Assert.False(TestGame.WaitFor(() => GameServer.Received.FindAll(p => p.Key == "GetPlayerData").Count > 3, 1f));
     }
 
     [Fact]
