@@ -161,11 +161,12 @@ public class ZomBeesPlayer
 
     public void SetPoints(uint points)
     {
+        int currentLevel = _charactersTemplates[_currentType].Level;
         _charactersTemplates[_currentType].Points = points;
         int newLevel = RanksConfig.Instance.UpdateLevel(_charactersTemplates[_currentType].Points);
         _charactersTemplates[_currentType].Level = newLevel;
 
-        if (OnLevelUp != null)
+        if (currentLevel < newLevel && OnLevelUp != null)
             OnLevelUp(newLevel);
 
         if (OnStatsUpdated != null)
