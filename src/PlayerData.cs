@@ -544,7 +544,7 @@ public class PlayerData : SA_Singleton<PlayerData>
 
     public void RemoveOldestBoost()
     {
-        int minTime = 86401;
+        DateTime minTime = DateTime.MaxValue;
         DropType type = DropType.HealthRegain;
         int removedId = 0;
         bool toRemove = false;
@@ -553,9 +553,9 @@ public class PlayerData : SA_Singleton<PlayerData>
             int count = 0;
             foreach (Boost b in item)
             {
-                if (Mathf.Abs(b.timePurchase.Subtract(DateTime.Now).Seconds) < minTime)
+                if (b.timePurchase < minTime)
                 {
-                    minTime = Mathf.Abs(b.timePurchase.Subtract(DateTime.Now).Seconds);
+                    minTime = b.timePurchase;
                     type = b.type;
                     removedId = count;
                     toRemove = true;
@@ -578,7 +578,7 @@ public class PlayerData : SA_Singleton<PlayerData>
 
     public void DisableOldestBoost()
     {
-        int minTime = 86401;
+        DateTime minTime = DateTime.MaxValue;
         DropType type = DropType.HealthRegain;
         int removedId = 0;
         bool toRemove = false;
@@ -589,9 +589,9 @@ public class PlayerData : SA_Singleton<PlayerData>
             {
                 if (b.isActive)
                 {
-                    if (Mathf.Abs(b.timePurchase.Subtract(DateTime.Now).Seconds) <= minTime)
+                    if (b.timePurchase <= minTime)
                     {
-                        minTime = Mathf.Abs(b.timePurchase.Subtract(DateTime.Now).Seconds);
+                        minTime = b.timePurchase;
                         type = b.type;
                         removedId = count;
                         toRemove = true;

@@ -150,4 +150,19 @@ public class StartTests : IDisposable
         Assert.Equal(2, data.Player.CharactersTemplates[2].Level);
         Assert.NotEqual("7", PlayerPrefs.GetString("___PLAYER_BEES"));
     }
+
+    [Fact]
+    public void TheOldestBoostIsTheOneDisabledOrRemoved()
+    {
+        PlayerData data = PlayerData.Instance;
+        data.TryAddStaticBoost(DropType.HealthRegain, 1f, DateTime.Now.AddHours(-2).AddSeconds(-30), false);
+        data.TryAddStaticBoost(DropType.MoveSpeedP, 1f, DateTime.Now.AddSeconds(-5), false);
+        data.ReanimateBoosts(true);
+
+        data.DisableOldestBoost();
+        Assert.Equal(new[] { DropType.MoveSpeedP }, data.Boosts.Keys);
+        data.RemoveOldestBoost();
+        data.ReanimateBoosts(true);
+        Assert.Equal(new[] { DropType.MoveSpeedP }, data.Boosts.Keys);
+    }
 }
