@@ -569,7 +569,7 @@ public class PlayerData : SA_Singleton<PlayerData>
             _staticBoosts[type].RemoveAt(removedId);
         }
 
-        CleanEmptyDynamicBoostGroup();
+        SubmitBoostsLocally();
         if (OnBoostsUpdated != null)
         {
             OnBoostsUpdated();
