@@ -405,7 +405,8 @@ public class LevelMapController : MonoBehaviour
         Debug.Log("OnGameSavesLoaded, status " + status);
         if (status)
         {
-            SwitchLoadingPopUp();
+            if (loadingPopUp)
+                SwitchLoadingPopUp();
 
             LoadLevelsProgress();
 
@@ -415,7 +416,8 @@ public class LevelMapController : MonoBehaviour
 
     private void OnPlayerDisconnectedHandler()
     {
-        SwitchLoadingPopUp();
+        if (loadingPopUp)
+            SwitchLoadingPopUp();
 
         _isLevelPlayable = true;
     }

@@ -275,6 +275,20 @@ public class MenuTests : IDisposable
     }
 
     [Fact]
+    public void SignedOutTheMapKeepsTheLoadingPopupHidden()
+    {
+        TestGame.OnScene("LevelMap", Camera, LevelMap());
+        PluginHost.SignInRefused = true;
+        TestGame.StartGame();
+        InfoSeen();
+        TestGame.LoadScene("LevelMap");
+        Assert.False(Get<Animator>("Map/Loading").GetBool("isShow"));
+
+        UM_GameServiceManager.Instance.Connect();
+        Assert.False(Get<Animator>("Map/Loading").GetBool("isShow"));
+    }
+
+    [Fact]
     public void AFinishedMapOpensTheDailyChallengeAndLevel75()
     {
         TestGame.OnScene("LevelMap", Camera, LevelMap());
