@@ -208,7 +208,7 @@ public class LevelMapController : MonoBehaviour
         if (ST_WebServerManager.PlayerSavesPlayable && levels[74].GetBees() >= _levelOpenScore) {
             int dailyChallengeDay = System.DateTime.Today.Day - 1;
             SA_Singleton<PlayerData>.Instance.DailyChallengeState = dailyChallengeDay;
-            name = "Level" + SA_Singleton<DaysConfig>.Instance.GetSceneIDOfDailyChallenge(dailyChallengeDay);
+            string name = "Level" + SA_Singleton<DaysConfig>.Instance.GetSceneIDOfDailyChallenge(dailyChallengeDay);
 
             SA_Singleton<LevelLoader>.Instance.StartLoadLevel(name);
         } else {
