@@ -207,7 +207,7 @@ public class LevelMapController : MonoBehaviour
     public void OnDailyChallengeButtonClick() {
         if (ST_WebServerManager.PlayerSavesPlayable && levels[74].GetBees() >= _levelOpenScore) {
             int dailyChallengeDay = System.DateTime.Today.Day - 1;
-            SA_Singleton<PlayerData>.Instance.DailyChallengeState = dailyChallengeDay;
+            SA_Singleton<PlayerData>.Instance.DailyChallengeState = dailyChallengeDay + 1;
             string name = "Level" + SA_Singleton<DaysConfig>.Instance.GetSceneIDOfDailyChallenge(dailyChallengeDay);
 
             SA_Singleton<LevelLoader>.Instance.StartLoadLevel(name);

@@ -308,7 +308,7 @@ public class MenuTests : IDisposable
         TestGame.LoadScene("LevelMap");
         Get<LevelMapController>("Map").OnDailyChallengeButtonClick();
         int day = DateTime.Today.Day - 1;
-        Assert.Equal(day, PlayerData.Instance.DailyChallengeState);
+        Assert.Equal(day + 1, PlayerData.Instance.DailyChallengeState);
         Assert.Equal(DaysConfig.Instance.GetSceneIDOfDailyChallenge(day), LevelLoader.Instance.levelID);
         Assert.True(LevelLoader.Instance.IsLevelLoading);
     }
