@@ -10,6 +10,9 @@ public class StringLocalizator : MonoBehaviour {
 
     void Awake() {
         textField = GetComponent<Text>();
+    }
+
+    void OnEnable() {
         UpdateLocalization();
         Subscribe();
     }

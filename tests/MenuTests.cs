@@ -394,6 +394,8 @@ public class MenuTests : IDisposable
         Text rate = TestGame.Build("{'name':'Rate','components':[{'type':'Text'},{'type':'StringLocalizator','token':'rateus_title'}]}").GetComponent<Text>();
         Text share = TestGame.Build("{'name':'Share','components':[{'type':'Text'},{'type':'StringLocalizator','token':'share_dialog_title'}]}").GetComponent<Text>();
         Assert.Equal("Rate us", rate.text);
+        rate.gameObject.SetActive(false);
+        rate.gameObject.SetActive(true);
 
         LocalizationConfig.Instance.ChangeLocalization(LanguageCode.RU);
 
