@@ -31,7 +31,7 @@ public class AntiCheatToolkitPrefs: IPlayerDataLoader {
 	}
 	public int[] GetIntArray(string key) {
 		
-		if(HasKey(key)) {
+		if(HasKey(key) && GetString(key) != string.Empty) {
 
 			// Splits on the '|' character that SetIntArray writes, e.g. "3|7|12" gives {3, 7, 12}.
 			string[] values = GetString(key).Split("|"[0]);
@@ -54,9 +54,9 @@ public class AntiCheatToolkitPrefs: IPlayerDataLoader {
 
 	public void SetIntArray(string key, int[] data) {
 
-		// An empty array writes nothing, so a previously stored array under this key is still
-		// returned.
+		// An empty array writes an empty string, which GetIntArray reads as an empty array.
 		if (data.Length == 0) {
+			SetString(key, string.Empty);
 			return;
 		}
 

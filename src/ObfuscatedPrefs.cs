@@ -42,15 +42,12 @@ public class ObfuscatedPrefs : IPlayerDataLoader
 
     public int[] GetIntArray(string key)
     {
-        return HasKey(key) ? Array.ConvertAll(GetString(key).Split('|'), int.Parse) : new int[0];
+        return HasKey(key) && GetString(key) != string.Empty ? Array.ConvertAll(GetString(key).Split('|'), int.Parse) : new int[0];
     }
 
     public void SetIntArray(string key, int[] data)
     {
-        // An empty array writes nothing, as in AntiCheatToolkitPrefs.
-        if (data.Length > 0)
-        {
-            SetString(key, string.Join("|", data));
-        }
+        // An empty array writes an empty string, which GetIntArray reads as an empty array.
+        SetString(key, string.Join("|", data));
     }
 }

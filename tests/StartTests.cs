@@ -149,6 +149,13 @@ public class StartTests : IDisposable
         Assert.Equal(90, data.Player.TotalTime.TotalSeconds);
         Assert.Equal(2, data.Player.CharactersTemplates[2].Level);
         Assert.NotEqual("7", PlayerPrefs.GetString("___PLAYER_BEES"));
+
+        foreach (IPlayerDataLoader loader in new IPlayerDataLoader[] { new ObfuscatedPrefs(), new AntiCheatToolkitPrefs() })
+        {
+            loader.SetIntArray("Types", new[] { 1, 2 });
+            loader.SetIntArray("Types", new int[0]);
+            Assert.Empty(loader.GetIntArray("Types"));
+        }
     }
 
     [Fact]
