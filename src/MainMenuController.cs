@@ -79,8 +79,9 @@ public class MainMenuController : MonoBehaviour
     {
         string leaderboardid = dropDown.captionText.text;
 
-        long score = long.Parse(inputField.text);
-        SA_Singleton<UM_GameServiceManager>.Instance.SubmitScore(leaderboardid, score);
+        long score;
+        if (long.TryParse(inputField.text, out score))
+            SA_Singleton<UM_GameServiceManager>.Instance.SubmitScore(leaderboardid, score);
     }
 
     public void RestorePurchases()
