@@ -211,6 +211,10 @@ public class BeeController : MonoBehaviour, ICharacter, IDamageSystem, IWeapon, 
 					{
 						Attack();
 					}
+					else
+					{
+						isFiring = false;
+					}
 				}
 			}
 
@@ -617,6 +621,7 @@ public class BeeController : MonoBehaviour, ICharacter, IDamageSystem, IWeapon, 
             }
         }
         weaponTemplate.fireRate = (int)(weaponTemplateInitial.fireRate + fireRateFromStorage);
+        time_between_shoots = one_minute_in_seconds / (float)(weaponTemplate.fireRate);
         if (OnPlayerFireRateUpdated != null)
             OnPlayerFireRateUpdated();
     }

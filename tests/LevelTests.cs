@@ -137,8 +137,16 @@ public class LevelTests : IDisposable
         TestGame.Run(0.5f);
         Assert.Equal(3, Shots(bee) - shots);
 
+        for (int i = 0; i < 3; i++) PlayerData.Instance.TryAddDynamicBoost(DropType.FireRateP, 1, DateTime.Now, false);
+        shots = Shots(bee);
+        TestGame.Run(2f);
+        Assert.InRange(Shots(bee) - shots, 3 * 6, 3 * 7);
+
         Release(controls.rightJoystick);
-        Assert.True(EngineHost.RunUntil(() => bee.Health < bee.MaxHealth, 600));
+        EngineHost.Step();
+        Assert.False(bee.GetComponent<Animator>().GetBool("isFiring"));
+        int health = bee.Health;
+        Assert.True(EngineHost.RunUntil(() => bee.Health < health, 600));
         Assert.True(Get<Image>("Canvas/Damage").enabled);
         bee.ReceiveDamage(bee.Health);
         EngineHost.Step(2);
