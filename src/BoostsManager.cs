@@ -64,7 +64,10 @@ public class BoostsManager : MonoBehaviour
 	void Awake()
 	{
 		_instance = this;
+	}
 
+	void OnEnable()
+	{
 		Subscribe();
 	}
 
@@ -103,7 +106,7 @@ public class BoostsManager : MonoBehaviour
 		BeeController.OnPlayerHealthUpdated -= CheckBoosts;		
 		BeeController.OnPlayerFireboltsCountUpdated -= CheckBoosts;
 		BeeController.OnPlayerMoveSpeedUpdated -= CheckBoosts;
-
+		BeeController.OnPlayerLoaded -= StartCheckBoosts;
 	}
 
 

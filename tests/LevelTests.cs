@@ -239,6 +239,8 @@ public class LevelTests : IDisposable
         TestGame.LoadScene("Level1");
         BeeController bee = BeeController.Instance;
         Assert.Equal(5f, bee.CharacterTemplateCurrent.moveSpeed);
+        Get<Transform>("Canvas/Boosts").gameObject.SetActive(false);
+        Get<Transform>("Canvas/Boosts").gameObject.SetActive(true);
 
         for (int i = 0; i < 4; i++)
         {
