@@ -205,6 +205,8 @@ public class SpawnsManager : MonoBehaviour
 	Vector3 GetSpawnPosition ()
 	{
 		List<Vector3> positions = GetSpawnPositionsOutOfCamera();
+		if(positions.Count == 0)
+			positions = spawns.ConvertAll(spawn => spawn.position);
 
 		if(BeeController.Instance.velocity.magnitude > 0.9f)
 		{

@@ -169,6 +169,8 @@ public class LevelTests : IDisposable
         Assert.All(Enemies(), enemy => Assert.True((enemy.transform.position - bee.transform.position).magnitude >= 15f));
         TestGame.Run(4.5f);
         Assert.Empty(Enemies().FindAll(e => e is RangeEnemyController));
+        // With every spawn point in reach, enemies still come at one of them.
+        foreach (string point in new[] { "S1", "S2", "S3", "S4" }) Get<Transform>("Managers/" + point).position = bee.transform.position + Vector3.forward * 5;
         TestGame.Run(1f);
         Assert.Equal(2, Enemies().FindAll(e => e is RangeEnemyController).Count);
         Assert.True(EngineHost.RunUntil(() => bee.Health < bee.MaxHealth, 600));
