@@ -36,7 +36,7 @@ public class CharactersConfig : SA_Singleton<CharactersConfig> {
             int i = 2;
             int j = 1;
             foreach (var id in ids) {
-                CharacterTemplate characterTemp = new CharacterTemplate(id, GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("B" + i.ToString()), GameConfig.Characters_Worksheet_ID), float.Parse(GoogleDocAPI.GetValue<string>(GameConfig.Doc_Name, new GDCell("C" + i.ToString()), GameConfig.Characters_Worksheet_ID)), GoogleDocAPI.GetValue<float>(GameConfig.Doc_Name, new GDCell("D" + i.ToString()), GameConfig.Characters_Worksheet_ID), GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("E" + i.ToString()), GameConfig.Characters_Worksheet_ID),
+                CharacterTemplate characterTemp = new CharacterTemplate(id, GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("B" + i.ToString()), GameConfig.Characters_Worksheet_ID), float.Parse(GoogleDocAPI.GetValue<string>(GameConfig.Doc_Name, new GDCell("C" + i.ToString()), GameConfig.Characters_Worksheet_ID), System.Globalization.CultureInfo.InvariantCulture), GoogleDocAPI.GetValue<float>(GameConfig.Doc_Name, new GDCell("D" + i.ToString()), GameConfig.Characters_Worksheet_ID), GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("E" + i.ToString()), GameConfig.Characters_Worksheet_ID),
                     GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("F" + i.ToString()), GameConfig.Characters_Worksheet_ID));
 
                 _Characters.Add(j, characterTemp);

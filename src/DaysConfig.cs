@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class DaysConfig : SA_Singleton<DaysConfig> {
@@ -322,9 +323,9 @@ public class DaysConfig : SA_Singleton<DaysConfig> {
                 var timeStr = GoogleDocAPI.GetValue<string>(GameConfig.Doc_Name, new GDCell("B" + i.ToString()), GameConfig.Waves_Worksheet_ID).Split('-');
                 TimeRange rangeTime;
                 if (timeStr.Length > 1) {
-                    rangeTime = new TimeRange(float.Parse(timeStr[0]), float.Parse(timeStr[1]));
+                    rangeTime = new TimeRange(float.Parse(timeStr[0], CultureInfo.InvariantCulture), float.Parse(timeStr[1], CultureInfo.InvariantCulture));
                 } else {
-                    rangeTime = new TimeRange(float.Parse(timeStr[0]));
+                    rangeTime = new TimeRange(float.Parse(timeStr[0], CultureInfo.InvariantCulture));
                 }
 
                 SpawnTemplate spawn = new SpawnTemplate(GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("A" + i.ToString()), GameConfig.Waves_Worksheet_ID), rangeTime, GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("C" + i.ToString()), GameConfig.Waves_Worksheet_ID),

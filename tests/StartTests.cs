@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -54,7 +55,11 @@ public class StartTests : IDisposable
     [Fact]
     public void TheConfigClassesReadLevelsChallengesDropsRanksWordsScenesAndTemplates()
     {
+        // The sheets read the same on a device whose numbers use a decimal comma.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         TestGame.LoadConfigs();
+        CultureInfo.CurrentCulture = culture;
         DaysConfig days = DaysConfig.Instance;
 
         // Level 2 plays day 1; the Days sheet counts days from 0.
@@ -93,6 +98,7 @@ public class StartTests : IDisposable
         Assert.Equal(120, WeaponsConfig.Instance.GetWeapon(1).fireRate);
         Assert.Equal(1, BulletsConfig.Instance.GetBullet(BulletType.Fire).ID);
         Assert.Equal("Warrior", CharactersConfig.Instance.GetCharacterTemplate(2).id);
+        Assert.Equal(0.2f, CharactersConfig.Instance.GetCharacterTemplate(2).armor);
         Assert.Equal(60, EnemiesConfig.Instance.GetEnemyTemplate(2).health);
     }
 
