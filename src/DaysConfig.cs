@@ -47,6 +47,7 @@ public class DaysConfig : SA_Singleton<DaysConfig> {
                 if (wavesIDs[i] >= _Waves.Count)
                 {
                     Debug.LogError("Warning! There is no such wave ID (" + wavesIDs[i] + ") in spreadsheet Waves. Check wave IDs in Day" + id + "! Add new wave or delete this wave ID drom day spreadsheet");
+                    continue;
                 }
 
                 d.Add(_Waves[wavesIDs[i]]);
@@ -109,6 +110,7 @@ public class DaysConfig : SA_Singleton<DaysConfig> {
             List<int> waves = GetWavesIDsInDay(dayID);
             for (int i = 0; i < waves.Count; i++) {
                 for (int j = 0; j < _Waves[waves[i]].spawns.Count; j++) {
+                    if (_Waves[waves[i]].spawns[j].enemyID >= enemies.Length) Array.Resize(ref enemies, _Waves[waves[i]].spawns[j].enemyID + 1);
                     enemies[_Waves[waves[i]].spawns[j].enemyID]++;
                 }
             }
@@ -280,7 +282,7 @@ public class DaysConfig : SA_Singleton<DaysConfig> {
             _Days.Add(new DayTemplate(0));//0 будет заглушкой для основного игрового меню
             foreach (var day in days)
             {
-                _Days.Add(new DayTemplate(day));
+                while (_Days.Count <= day) _Days.Add(new DayTemplate(_Days.Count));
 
                 int waveID = GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("B" + i.ToString()), GameConfig.Days_Worksheet_ID);
                 int waveNumber = GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("C" + i.ToString()), GameConfig.Days_Worksheet_ID);
@@ -301,7 +303,7 @@ public class DaysConfig : SA_Singleton<DaysConfig> {
                 int sceneID = GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("B" + i.ToString()), GameConfig.Daily_Challenge_Worksheet_ID);
                 int waveID = GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("C" + i.ToString()), GameConfig.Daily_Challenge_Worksheet_ID);
                 float time = GoogleDocAPI.GetValue<float>(GameConfig.Doc_Name, new GDCell("D" + i.ToString()), GameConfig.Daily_Challenge_Worksheet_ID);
-                _DailyChallege.Add(new DayTemplate(item, sceneID));
+                while (_DailyChallege.Count <= item) _DailyChallege.Add(new DayTemplate(_DailyChallege.Count, sceneID));
                 _DailyChallege[item].AddWave(challengeWaveID,time,waveID);
                 challengeWaveID++;
                 i++;
