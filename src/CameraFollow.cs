@@ -68,6 +68,12 @@ public class CameraFollow : MonoBehaviour {
         BeeController.OnPlayerRevived -= StartFollow;
     }
 
+    void OnDestroy()
+    {
+        BeeController.OnPlayerLoaded -= StartFollow;
+        BeeController.OnPlayerDied -= StopFollow;
+    }
+
     void FixedUpdate()
     {
         if (isTargeted)
@@ -115,8 +121,10 @@ public class CameraFollow : MonoBehaviour {
         }
 
         // Only the first load sets up following; revival still re-runs this method and recaptures
-        // the offset.
+        // the offset. Each start listens for the next death again.
         BeeController.OnPlayerLoaded -= StartFollow;
+        BeeController.OnPlayerDied -= StopFollow;
+        BeeController.OnPlayerDied += StopFollow;
     }
     private void StopFollow()
     {
