@@ -235,7 +235,7 @@ public class GameOverController : MonoBehaviour {
                 LeaderboardsController.Instance.SubmitDailyChallengeScore(score, 
                                                                           totalBees, 
                                                                           kills, 
-                                                                          (int)timer*1000);
+                                                                          (int)(timer*1000));
             Debug.Log("LeaderboardsController.Instance.SubmitDailyChallengeScore");
             } else {
 
@@ -252,7 +252,8 @@ public class GameOverController : MonoBehaviour {
             }
 
             if (PlayerData.Instance.DailyChallengeState == 0) {
-            LevelStatsTemplate levelStats = PlayerData.Instance.LevelStats[LevelLoader.Instance.levelID];
+            LevelStatsTemplate levelStats;
+            PlayerData.Instance.LevelStats.TryGetValue(LevelLoader.Instance.levelID, out levelStats);
             PlayerData.Instance.SaveProgress(LevelLoader.Instance.levelID, score, totalBees, kills, (int)timer);
 
               if (LevelLoader.Instance.levelID == 42 && !PlayerData.Instance.Player.CharactersTemplates.ContainsKey(2)) {
