@@ -149,7 +149,7 @@ public class EnemyTemplate
         this.points = points;
     }
 
-    public EnemyTemplate(EnemyTemplate template, float multiplier)
+    public EnemyTemplate(EnemyTemplate template, float multiplier) : this(template)
     {
         damage = (int) (template.damage*multiplier);
         health = (int) (template.health*multiplier);
