@@ -25,7 +25,7 @@ public class EnemiesPoolManager : MonoBehaviour
 
     }
 
-    public EnemiesPoolManager Instance
+    public static EnemiesPoolManager Instance
     {
         get
         {

@@ -351,7 +351,7 @@ public class EnemyController : MonoBehaviour, ICharacter, IDamageSystem, ICharac
             anim.SetTrigger("Reborn");
         }
 
-        // Death animation with disappearing (2 seconds)
+        // Death animation with disappearing
 		if (!state)
 		{
             ChangeMaterialOfMeshRenderers(_transparentMaterial);
@@ -359,7 +359,7 @@ public class EnemyController : MonoBehaviour, ICharacter, IDamageSystem, ICharac
 
             StartCoroutine(FadeOut(1.5f));
 
-            yield return new WaitForSeconds(2f);
+            yield return new WaitForSeconds(delay);
 		}
 		else
 		{
@@ -368,7 +368,7 @@ public class EnemyController : MonoBehaviour, ICharacter, IDamageSystem, ICharac
             SetLevelTextureToMaterial(enemyLevelID, ref _opaqueMaterial);
             SetMaterialTransparency(ref _transparentMaterial, 1f);
 
-            yield return new WaitForSeconds(0.1f);
+            yield return new WaitForSeconds(delay);
 
             if (navAgent && state)
                 navAgent.enabled = state;

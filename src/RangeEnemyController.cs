@@ -28,7 +28,7 @@ public class RangeEnemyController : EnemyController
 	void Start()
 	{
         int rand_index = Random.Range(0, cur_template.parameters.Length);
-        bulletTemplate = BulletsConfig.Instance.GetBullet(cur_template.parameters[0]);
+        bulletTemplate = BulletsConfig.Instance.GetBullet(cur_template.parameters[rand_index]);
 	}
 
 	// Update is called once per frame
@@ -117,14 +117,14 @@ public class RangeEnemyController : EnemyController
         RaycastHit[] hits;
         float target_dis = (target.position - gunTransform.position).magnitude;
 		
-        hits = Physics.RaycastAll(new Ray(gunTransform.position, gunTransform.forward), firing_range);
+        hits = Physics.RaycastAll(new Ray(gunTransform.position, position - gunTransform.position), firing_range);
         if (hits.Length > 0)
         {
             foreach (RaycastHit hit in hits)
             {
                 if (IsInLayerMask(hit.transform.gameObject, blockLayer))
                 {
-                    float dis = (hit.transform.position - gunTransform.position).magnitude;
+                    float dis = hit.distance;
                     if (dis < target_dis)
                     {
                         return false;
