@@ -19,9 +19,12 @@ public class CharacterLevelUpInGameUIController : MonoBehaviour
 
 	void Awake()
 	{
-		ZomBeesPlayer.OnLevelUp += OnLevelUpHandler;
-
 		_soundPlayer = GetComponent< PlayClipOneShot>();
+	}
+
+	void OnEnable()
+	{
+		ZomBeesPlayer.OnLevelUp += OnLevelUpHandler;
 	}
 
 	void OnDisable()

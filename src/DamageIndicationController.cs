@@ -19,7 +19,10 @@ public class DamageIndicationController : MonoBehaviour
 	void Awake()
 	{
 		_instance = this;
+	}
 
+	void OnEnable()
+	{
 		Subscribe();
 	}
 

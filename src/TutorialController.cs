@@ -36,6 +36,9 @@ public class TutorialController : MonoBehaviour {
 
     void Awake() {
         _instance = this;
+    }
+
+    void OnEnable() {
         BeeController.OnPlayerLoaded += StartTutorial;
         QuestController.OnQuestComplete += OnQuestCompleteHandler;
     }
