@@ -147,12 +147,9 @@ public class LeaderboardsController : SA_Singleton<LeaderboardsController>
     {
         UM_GameServiceManager.ActionScoreSubmitted += HandleActionScoreSubmitted;
         UM_GameServiceManager.Instance.SubmitScore(_Leaderboard_DailyChallenge_Score_ID, score);
-        UM_GameServiceManager.ActionScoreSubmitted += HandleActionScoreSubmitted;
-        UM_GameServiceManager.Instance.SubmitScore(_Leaderboard_DailyChallenge_Bees_ID, bees);
-        UM_GameServiceManager.ActionScoreSubmitted += HandleActionScoreSubmitted;
-        UM_GameServiceManager.Instance.SubmitScore(_Leaderboard_DailyChallenge_Kills_ID, kills);
-        UM_GameServiceManager.ActionScoreSubmitted += HandleActionScoreSubmitted;
-        UM_GameServiceManager.Instance.SubmitScore(_Leaderboard_DailyChallenge_Time_ID, time);
+        SubmitScore(_Leaderboard_DailyChallenge_Bees_ID, bees);
+        SubmitScore(_Leaderboard_DailyChallenge_Kills_ID, kills);
+        SubmitScore(_Leaderboard_DailyChallenge_Time_ID, time);
         Debug.Log("Daily Challenge score submited!");
     }
 
