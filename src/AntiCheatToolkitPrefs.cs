@@ -26,8 +26,8 @@ public class AntiCheatToolkitPrefs: IPlayerDataLoader {
 	public void SetFloat(string key, float value) {
 		ObscuredPrefs.SetFloat(key, value);
 	}
-	public bool HasKey(string value) {
-		return ObscuredPrefs.HasKey(value);
+	public bool HasKey(string key) {
+		return ObscuredPrefs.HasKey(key);
 	}
 	public int[] GetIntArray(string key) {
 		

@@ -326,18 +326,18 @@ public class BeeController : MonoBehaviour, ICharacter, IDamageSystem, IWeapon, 
 
 			}
 			//if player walking to another direction and no upper body turning involved, turning lag body smoothly towards walk direction
-			float upper_body_angle_sign = Vector3.Angle( artificalForwardTransform.forward, transform.forward ); 
+			float upper_body_angle_offset = Vector3.Angle( artificalForwardTransform.forward, transform.forward ); 
 			float upper_body_rotate_direction_sign = Mathf.Sign( Vector3.Dot(upperBody.up, Vector3.Cross( artificalForwardTransform.forward, transform.forward)) );
-			upperBody.eulerAngles = upperBody.eulerAngles + new Vector3( 0, (upper_body_angle_sign) * upper_body_rotate_direction_sign * Time.deltaTime * 5f, 0 );
+			upperBody.eulerAngles = upperBody.eulerAngles + new Vector3( 0, (upper_body_angle_offset) * upper_body_rotate_direction_sign * Time.deltaTime * 5f, 0 );
 		}
 
 		//if upper body reach turning limit, jump back
 		if( Vector3.Angle( artificalForwardTransform.forward, transform.forward ) > upperBodyRotateRange/2f )
 		{
 
-			float upper_body_angle_sign = Vector3.Angle( transform.forward, artificalForwardTransform.forward ); 
+			float upper_body_angle_offset = Vector3.Angle( transform.forward, artificalForwardTransform.forward ); 
 			float upper_body_rotate_direction_sign = Mathf.Sign( Vector3.Dot(upperBody.up, Vector3.Cross( transform.forward, artificalForwardTransform.forward)) );
-			transform.eulerAngles = transform.eulerAngles + new Vector3( 0, (upper_body_angle_sign - (upperBodyRotateRange/2f)) * upper_body_rotate_direction_sign * Time.deltaTime * 5, 0 );
+			transform.eulerAngles = transform.eulerAngles + new Vector3( 0, (upper_body_angle_offset - (upperBodyRotateRange/2f)) * upper_body_rotate_direction_sign * Time.deltaTime * 5, 0 );
 		}
 	}
 

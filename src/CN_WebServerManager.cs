@@ -26,13 +26,13 @@ public class CN_WebServerManager : NonMonoSingleton<CN_WebServerManager> {
 
     public static void HandleResponce(CN_BaseServerPackage pack) {
 
-        SwarmResult d = null;
+        SwarmResult result = null;
 
-        // Ids other than "Auth" and "AddPoints" leave d null, and the event is still raised.
+        // Ids other than "Auth" and "AddPoints" leave the result null, and the event is still raised.
         switch (pack.Id) {
 
             case "Auth": {
-                    d = new SwarmResult(pack.GetDataField<string>("id"),
+                    result = new SwarmResult(pack.GetDataField<string>("id"),
                         pack.GetDataField<string>("name"),
                         pack.GetDataField<int>("level"),
                         pack.GetDataField<int>("points"));
@@ -41,7 +41,7 @@ public class CN_WebServerManager : NonMonoSingleton<CN_WebServerManager> {
                 }
 
             case "AddPoints": {
-                    d = new SwarmResult(pack.GetDataField<string>("id"),
+                    result = new SwarmResult(pack.GetDataField<string>("id"),
                         pack.GetDataField<string>("name"),
                         pack.GetDataField<int>("level"),
                         pack.GetDataField<int>("points"));
@@ -52,7 +52,7 @@ public class CN_WebServerManager : NonMonoSingleton<CN_WebServerManager> {
         }
 
 
-        PackageReceived(new SwarmBaseResult(pack.Id, d));
+        PackageReceived(new SwarmBaseResult(pack.Id, result));
 
     }
 

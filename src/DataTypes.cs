@@ -97,7 +97,7 @@ public class DropTemplate
     public DropType GetRandomType()
     {
         int randomValue = UnityEngine.Random.Range(1, 101);
-        var tempCount = 0;
+        var cumulativeRate = 0;
 
         int prevValue = 0;
         DropType resultType = DropType.HealthRegain;
@@ -106,8 +106,8 @@ public class DropTemplate
 
         foreach (var type in randomTypeRates.Keys)
         {
-            tempCount += randomTypeRates[type];
-            if (tempCount >= randomValue)
+            cumulativeRate += randomTypeRates[type];
+            if (cumulativeRate >= randomValue)
             {
                 resultType = type;
                 break;

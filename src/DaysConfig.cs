@@ -37,7 +37,7 @@ public class DaysConfig : SA_Singleton<DaysConfig> {
     }
     public List<WaveTemplate> GetWavesInDay(int id) {
         if (id < _Days.Count) {
-            List<WaveTemplate> d = new List<WaveTemplate>();
+            List<WaveTemplate> waves = new List<WaveTemplate>();
             int[] wavesIDs = new int[_Days[id].wavesTime.Count];
 
             _Days[id].waveNumber_waveID.CopyTo(wavesIDs, 0);
@@ -50,10 +50,10 @@ public class DaysConfig : SA_Singleton<DaysConfig> {
                     continue;
                 }
 
-                d.Add(_Waves[wavesIDs[i]]);
+                waves.Add(_Waves[wavesIDs[i]]);
             }
             
-            return d;
+            return waves;
         }
         return null;
     }
@@ -62,17 +62,17 @@ public class DaysConfig : SA_Singleton<DaysConfig> {
     {
         if (_DailyChallege.Count > 0)
         {
-            List<WaveTemplate> d = new List<WaveTemplate>();
+            List<WaveTemplate> waves = new List<WaveTemplate>();
 
             int[] wavesIDs = new int[_DailyChallege[dayID].wavesTime.Count];
 
             _DailyChallege[dayID].waveNumber_waveID.CopyTo(wavesIDs, 0);
             for (int i = 0; i < _DailyChallege[dayID].wavesTime.Count; i++)
             {
-                d.Add(_Waves[wavesIDs[i]]);
+                waves.Add(_Waves[wavesIDs[i]]);
             }
             
-            return d;
+            return waves;
         }
         return null;
     }
@@ -125,18 +125,18 @@ public class DaysConfig : SA_Singleton<DaysConfig> {
         Dictionary<int, int> enemyIDs_count = new Dictionary<int, int>();
         List<int> waves = GetWavesIDsInDay(dayID);
         List<SpawnTemplate> spawns=new List<SpawnTemplate>();
-        foreach (int item in waves)
+        foreach (int waveID in waves)
         {
-            spawns=GetSpawnsInWave(item);
-            foreach (SpawnTemplate item1 in spawns)
+            spawns=GetSpawnsInWave(waveID);
+            foreach (SpawnTemplate spawn in spawns)
             {
-                if (enemyIDs_count.ContainsKey(item1.enemyID))
+                if (enemyIDs_count.ContainsKey(spawn.enemyID))
                 {
-                    enemyIDs_count[item1.enemyID]+=item1.count;
+                    enemyIDs_count[spawn.enemyID]+=spawn.count;
                 }
                 else
                 {
-                    enemyIDs_count.Add(item1.enemyID, item1.count);
+                    enemyIDs_count.Add(spawn.enemyID, spawn.count);
                 }
             }
         }
@@ -148,19 +148,19 @@ public class DaysConfig : SA_Singleton<DaysConfig> {
         Dictionary<int, int> enemyIDs_count = new Dictionary<int, int>();
         List<int> waves = GetWavesIDsInDay(dayID);
         List<SpawnTemplate> spawns = new List<SpawnTemplate>();
-        foreach (int item in waves)
+        foreach (int waveID in waves)
         {
-            spawns = GetSpawnsInWave(item);
-            foreach (SpawnTemplate item1 in spawns)
+            spawns = GetSpawnsInWave(waveID);
+            foreach (SpawnTemplate spawn in spawns)
             {
-                int enemyPrefabID = item1.enemyID - ((item1.enemyID / 30) * 30);
+                int enemyPrefabID = spawn.enemyID - ((spawn.enemyID / 30) * 30);
                 if (enemyIDs_count.ContainsKey(enemyPrefabID))
                 {
-                    enemyIDs_count[enemyPrefabID] += item1.count;
+                    enemyIDs_count[enemyPrefabID] += spawn.count;
                 }
                 else
                 {
-                    enemyIDs_count.Add(enemyPrefabID, item1.count);
+                    enemyIDs_count.Add(enemyPrefabID, spawn.count);
                 }
             }
         }
@@ -172,18 +172,18 @@ public class DaysConfig : SA_Singleton<DaysConfig> {
         Dictionary<int, int> enemyIDs_count = new Dictionary<int, int>();
         List<int> waves = GetWavesIDsInDailyChallenge(dayID);
         List<SpawnTemplate> spawns = new List<SpawnTemplate>();
-        foreach (int item in waves)
+        foreach (int waveID in waves)
         {
-            spawns = GetSpawnsInWave(item);
-            foreach (SpawnTemplate item1 in spawns)
+            spawns = GetSpawnsInWave(waveID);
+            foreach (SpawnTemplate spawn in spawns)
             {
-                if (enemyIDs_count.ContainsKey(item1.enemyID))
+                if (enemyIDs_count.ContainsKey(spawn.enemyID))
                 {
-                    enemyIDs_count[item1.enemyID] += item1.count;
+                    enemyIDs_count[spawn.enemyID] += spawn.count;
                 }
                 else
                 {
-                    enemyIDs_count.Add(item1.enemyID, item1.count);
+                    enemyIDs_count.Add(spawn.enemyID, spawn.count);
                 }
             }
         }
@@ -195,19 +195,19 @@ public class DaysConfig : SA_Singleton<DaysConfig> {
         Dictionary<int, int> enemyIDs_count = new Dictionary<int, int>();
         List<int> waves = GetWavesIDsInDailyChallenge(dayID);
         List<SpawnTemplate> spawns = new List<SpawnTemplate>();
-        foreach (int item in waves)
+        foreach (int waveID in waves)
         {
-            spawns = GetSpawnsInWave(item);
-            foreach (SpawnTemplate item1 in spawns)
+            spawns = GetSpawnsInWave(waveID);
+            foreach (SpawnTemplate spawn in spawns)
             {
-                int enemyPrefabID = item1.enemyID - ((item1.enemyID / 30) * 30);
+                int enemyPrefabID = spawn.enemyID - ((spawn.enemyID / 30) * 30);
                 if (enemyIDs_count.ContainsKey(enemyPrefabID))
                 {
-                    enemyIDs_count[enemyPrefabID] += item1.count;
+                    enemyIDs_count[enemyPrefabID] += spawn.count;
                 }
                 else
                 {
-                    enemyIDs_count.Add(enemyPrefabID, item1.count);
+                    enemyIDs_count.Add(enemyPrefabID, spawn.count);
                 }
             }
         }

@@ -50,7 +50,7 @@ public class DropConfig : SA_Singleton<DropConfig> {
             var types = GoogleDocAPI.GetList<string>(GameConfig.Doc_Name, range, GameConfig.DropSettings_Worksheet_Name);
             int j = 0;
             foreach (var type in types) {
-                var range1 = GoogleDocAPI.GetValue<string>(GameConfig.Doc_Name, new GDCell("B" + i.ToString()), GameConfig.DropSettings_Worksheet_ID);
+                var levelRange = GoogleDocAPI.GetValue<string>(GameConfig.Doc_Name, new GDCell("B" + i.ToString()), GameConfig.DropSettings_Worksheet_ID);
                 var lowProb = GoogleDocAPI.GetValue<float>(GameConfig.Doc_Name, new GDCell("C" + i.ToString()), GameConfig.DropSettings_Worksheet_ID);
                 var highProb = GoogleDocAPI.GetValue<float>(GameConfig.Doc_Name, new GDCell("D" + i.ToString()), GameConfig.DropSettings_Worksheet_ID);
 
@@ -61,7 +61,7 @@ public class DropConfig : SA_Singleton<DropConfig> {
                     DropSettingTemplate dropSettingTemp = new DropSettingTemplate(dType);
                     _dropSettings.Add(dType, dropSettingTemp);
                 }
-                NumberRange newRange = new NumberRange(range1);
+                NumberRange newRange = new NumberRange(levelRange);
                 _dropSettings[dType].AddValueAndParameterForRange(lowProb, highProb, newRange);
 
 

@@ -153,17 +153,17 @@ public class DropManager : MonoBehaviour, IDropSystem
         if (drop.isDrops(r))
         {
             GameObject newDrop;
-            DropType rnd = drop.GetRandomType();
+            DropType dropType = drop.GetRandomType();
             // Pools are keyed by the DropType name.
-            string poolKey = rnd.ToString();
+            string poolKey = dropType.ToString();
             EZObjectPools.EZObjectPool.SharedPools[poolKey].TryGetNextObject(position, Quaternion.identity, out newDrop);
             Drop dropScript = newDrop.GetComponent<Drop>();
 
             int playerLevel = SA_Singleton<PlayerData>.Instance.Player.Level;
-            DropSettingTemplate temp = SA_Singleton<DropConfig>.Instance.GetDropSetting(rnd);
+            DropSettingTemplate dropSetting = SA_Singleton<DropConfig>.Instance.GetDropSetting(dropType);
             // GetValue reads the player's current level.
-            float value = temp.GetValue();
-            dropScript.SetParameters(value, rnd, false);
+            float value = dropSetting.GetValue();
+            dropScript.SetParameters(value, dropType, false);
 
             dropScript.AddSomeForce();
             return true;

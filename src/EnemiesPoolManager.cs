@@ -58,10 +58,10 @@ public class EnemiesPoolManager : MonoBehaviour
         for (int i = 0; i < pools.Count; i++)
         {
             string matchString = Regex.Match(pools[i].PoolName, @"\d+").Value;
-            int value = Int32.Parse(matchString);
-            if (enemiesIDsInCurrentDay.ContainsKey(value))
+            int enemyPrefabID = Int32.Parse(matchString);
+            if (enemiesIDsInCurrentDay.ContainsKey(enemyPrefabID))
             {
-                int size = Mathf.Clamp(enemiesIDsInCurrentDay[value], 1, _maxPoolSize);
+                int size = Mathf.Clamp(enemiesIDsInCurrentDay[enemyPrefabID], 1, _maxPoolSize);
                 pools[i].PoolSize = size;
                 pools[i].Shared = true;
                 pools[i].InstantiatePool();

@@ -87,15 +87,15 @@ public class LA_IOS : iLocalyticsUnity
 		if (array.Length == 0)
 			return string.Empty;
 		
-		string separator = string.Empty;
+		string result = string.Empty;
 
 		for (int i = 0; i < array.Length; i++) 
 		{ 
 			if(i!=0) 
-				separator+=DATA_SPLITTER;
-			separator += array[i];
+				result+=DATA_SPLITTER;
+			result += array[i];
 		}
 
-		return separator;
+		return result;
 	}
 }

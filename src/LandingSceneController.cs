@@ -180,27 +180,27 @@ public class LandingSceneController : SA_Singleton<LandingSceneController>
     {
         string title = "local_notification_title_24h";
         string text = "local_notification_24h";
-        string key1 = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(title);
-        string key2 = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(text);
-        TimeSpan timescale = new TimeSpan(24, 0, 0);
-        SA_Singleton<UM_NotificationController>.instance.ScheduleLocalNotification(key1, key2, (int)timescale.TotalSeconds);
+        string notificationTitle = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(title);
+        string notificationText = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(text);
+        TimeSpan delay = new TimeSpan(24, 0, 0);
+        SA_Singleton<UM_NotificationController>.instance.ScheduleLocalNotification(notificationTitle, notificationText, (int)delay.TotalSeconds);
         title = "local_notification_title_72h";
         text = "local_notification_72h";
-        key1 = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(title);
-        key2 = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(text);
-        timescale = new TimeSpan(72, 0, 0);
-        SA_Singleton<UM_NotificationController>.instance.ScheduleLocalNotification(key1, key2, (int)timescale.TotalSeconds);
+        notificationTitle = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(title);
+        notificationText = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(text);
+        delay = new TimeSpan(72, 0, 0);
+        SA_Singleton<UM_NotificationController>.instance.ScheduleLocalNotification(notificationTitle, notificationText, (int)delay.TotalSeconds);
 
         //test notification
-        key1 = "Test notification 1";
-        key2 = "Notificaion after 1 minute";
-        timescale = new TimeSpan(0, 1, 0);
-        SA_Singleton<UM_NotificationController>.instance.ScheduleLocalNotification(key1, key2, (int)timescale.TotalSeconds);
+        notificationTitle = "Test notification 1";
+        notificationText = "Notificaion after 1 minute";
+        delay = new TimeSpan(0, 1, 0);
+        SA_Singleton<UM_NotificationController>.instance.ScheduleLocalNotification(notificationTitle, notificationText, (int)delay.TotalSeconds);
 
         //test notification
-        key1 = "Test notification 2";
-        key2 = "Notificaion after 30 seconds";
-        timescale = new TimeSpan(0, 0, 30);
-        SA_Singleton<UM_NotificationController>.instance.ScheduleLocalNotification(key1, key2, (int)timescale.TotalSeconds);
+        notificationTitle = "Test notification 2";
+        notificationText = "Notificaion after 30 seconds";
+        delay = new TimeSpan(0, 0, 30);
+        SA_Singleton<UM_NotificationController>.instance.ScheduleLocalNotification(notificationTitle, notificationText, (int)delay.TotalSeconds);
     }
 } 

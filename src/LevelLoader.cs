@@ -31,10 +31,10 @@ public class LevelLoader : SA_Singleton<LevelLoader>
     private void Awake()
     {
         DontDestroyOnLoad(this.gameObject);
-        GameObject obj = Resources.Load("LoaderUI") as GameObject;
-        GameObject go = Instantiate(obj) as GameObject;
+        GameObject loaderPrefab = Resources.Load("LoaderUI") as GameObject;
+        GameObject go = Instantiate(loaderPrefab) as GameObject;
         loaderScreen = go.GetComponent<LoaderScreen>();
-        if (obj != null)
+        if (loaderPrefab != null)
         {
             go.transform.SetParent(this.transform);
             loaderScreen = FindObjectOfType<LoaderScreen>();
@@ -162,7 +162,7 @@ public class LevelLoader : SA_Singleton<LevelLoader>
     private void CreateImageLoader()
     {
         loader = WWWTextureLoaderSingleton.Create();
-        loader.OnLoad += OnProfileImageLoaded;
+        loader.OnLoad += OnCharityImageLoaded;
     }
 
     private void OnCharityInfoLoaded()
@@ -175,9 +175,9 @@ public class LevelLoader : SA_Singleton<LevelLoader>
         loader.LoadTexture(SA_Singleton<ST_CharityCampaignController>.Instance.currentCharityCampaignInfo.Image);
     }
 
-    private void OnProfileImageLoaded(Texture2D tex)
+    private void OnCharityImageLoaded(Texture2D tex)
     {
-        loader.OnLoad -= OnProfileImageLoaded;
+        loader.OnLoad -= OnCharityImageLoaded;
         if (tex != null)
         {
             Debug.Log("Charity campaign texture loaded " + tex.name);

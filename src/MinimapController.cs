@@ -52,7 +52,7 @@ public class MinimapController : MonoBehaviour {
 		}
 	}
 
-	private void Follow(Transform parent, Transform follower) {
+	private void Follow(Transform target, Transform follower) {
 		minimapCamera.transform.position = Vector3.Lerp(minimapCamera.transform.position, minimapTarget.position + offset, Time.deltaTime * 20);
 	}
 }

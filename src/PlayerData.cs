@@ -1095,7 +1095,7 @@ public class PlayerData : SA_Singleton<PlayerData>
         }
     }
 
-    void OnLevelFinishedHandler(bool obj)
+    void OnLevelFinishedHandler(bool isLevelCompleted)
     {
         ReanimateBoosts(true);
         _player.SavePlayerStats();

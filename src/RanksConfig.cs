@@ -8,7 +8,7 @@ public class RanksConfig : SA_Singleton<RanksConfig> {
     //возвращает новое созначение статов на уровне level для базового статса value
     public int GetStatsIncrease(int level, int value) {
         //дабл для большей точности умножения, мало ли точность часть будет отсекать при умножения проценотов
-        double counter = value;
+        double stat = value;
 
         if (level > _Ranks.Count) {
             level = _Ranks.Count;
@@ -17,12 +17,12 @@ public class RanksConfig : SA_Singleton<RanksConfig> {
         Debug.Log(value);
 
         for (int i = 1; i <= level; i++) {
-            counter += System.Math.Round(counter * _Ranks[i].StatsIncrease / 100, 5);
+            stat += System.Math.Round(stat * _Ranks[i].StatsIncrease / 100, 5);
         }
 
         Debug.Log("Initial stat: " + value);
-        Debug.Log("Increased stat: " + counter);
-        return (int)counter;
+        Debug.Log("Increased stat: " + stat);
+        return (int)stat;
     }
 
 	public int UpdateLevel(uint currentPoints, int currentLevel) {

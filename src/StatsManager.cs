@@ -10,8 +10,8 @@ public class StatsManager : MonoBehaviour
 	private float updateInterval = .5F;
 	private string FPSname = "FPS.txt";
 	private string POOLname = "POOL.txt";
-	private StreamWriter srF;
-	private StreamWriter srP;
+	private StreamWriter fpsWriter;
+	private StreamWriter poolWriter;
 	[SerializeField]
 	private bool writeStats = false;
 
@@ -23,8 +23,8 @@ public class StatsManager : MonoBehaviour
 	{
 		if(writeStats)
 		{
-			srF = new StreamWriter(Path.Combine(Application.persistentDataPath, FPSname));
-			srP = new StreamWriter(Path.Combine(Application.persistentDataPath, POOLname));
+			fpsWriter = new StreamWriter(Path.Combine(Application.persistentDataPath, FPSname));
+			poolWriter = new StreamWriter(Path.Combine(Application.persistentDataPath, POOLname));
 		}
 		timeleft = updateInterval;
 		for(int i = 0; i < 8; i++)
@@ -42,8 +42,8 @@ public class StatsManager : MonoBehaviour
 		
 		if(writeStats)
 		{
-			srF.WriteLine(((int)(accum / frames)).ToString() + " ");
-			srP.WriteLine(summaryEnemiesOnLevel.ToString() + " ");
+			fpsWriter.WriteLine(((int)(accum / frames)).ToString() + " ");
+			poolWriter.WriteLine(summaryEnemiesOnLevel.ToString() + " ");
 		}
 
 	}
@@ -52,8 +52,8 @@ public class StatsManager : MonoBehaviour
 	{
 		if(writeStats)
 		{
-			srF.Close();
-			srP.Close();
+			fpsWriter.Close();
+			poolWriter.Close();
 		}
 	}
 

@@ -23,10 +23,10 @@ public class StringLocalizator : MonoBehaviour {
 
     void UpdateLocalization() {
         currentLocalization = SA_Singleton<LocalizationConfig>.Instance.currentLocalization;
-        string buff = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(token);
+        string word = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(token);
 
-        if(buff != " ") {
-            textField.text = buff;
+        if(word != " ") {
+            textField.text = word;
         }
     }
 

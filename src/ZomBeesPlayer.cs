@@ -111,17 +111,17 @@ public class ZomBeesPlayer
         availableCharactersCount = types.Length;
         foreach(var cTemplate in _charactersTemplates.Values)
         {
-            bool ava = false;
+            bool isAvailable = false;
             foreach (int i in types)
             {
                 if(cTemplate.Type == i)
                 {
-                    ava = true;
+                    isAvailable = true;
                 }
             }
             // ST_WebServerManager loads each type the server lists; a character only this device
             // has is loaded as well, so MergePlayerStats sends its stats up when they are ahead.
-            if (!ava)
+            if (!isAvailable)
             {
                 ST_WebServerManager.LoadPlayerStats(cTemplate.Type);
                 availableCharactersCount++;
