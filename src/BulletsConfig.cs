@@ -34,21 +34,21 @@ public class BulletsConfig: SA_Singleton<BulletsConfig>
         if (_Bullets.Keys.Count == 0)
         {
             GDCellRange range = new GDCellRange("A2", GDRanageDirection.Collumn);
-            List<int> bulletsIDs = GoogleDocAPI.GetList<int>("ZomBees Config", range, "Bullets");
+            List<int> bulletsIDs = GoogleDocAPI.GetList<int>(GameConfig.Doc_Name, range, GameConfig.Bullets_Worksheet_Name);
 
             int readStringCounter = 2;
             foreach (int i in bulletsIDs)
             {
-                BulletType bType = (BulletType)System.Enum.Parse(typeof(BulletType), GoogleDocAPI.GetValue<string>("ZomBees Config", new GDCell("B" + readStringCounter.ToString()), 494587404));
+                BulletType bType = (BulletType)System.Enum.Parse(typeof(BulletType), GoogleDocAPI.GetValue<string>(GameConfig.Doc_Name, new GDCell("B" + readStringCounter.ToString()), GameConfig.Bullets_Worksheet_ID));
                 BulletTemplate bulletTemplate = new BulletTemplate(
                     i,
                     bType,
-                    GoogleDocAPI.GetValue<int>("ZomBees Config", new GDCell("C" + readStringCounter.ToString()), 494587404),
-                    GoogleDocAPI.GetValue<int>("ZomBees Config", new GDCell("D" + readStringCounter.ToString()), 494587404),
-                    GoogleDocAPI.GetValue<float>("ZomBees Config", new GDCell("E" + readStringCounter.ToString()), 494587404),
-                    GoogleDocAPI.GetValue<int>("ZomBees Config", new GDCell("F" + readStringCounter.ToString()), 494587404),
-                    GoogleDocAPI.GetValue<int>("ZomBees Config", new GDCell("G" + readStringCounter.ToString()), 494587404),
-                    GoogleDocAPI.GetValue<float>("ZomBees Config", new GDCell("H" + readStringCounter.ToString()), 494587404)
+                    GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("C" + readStringCounter.ToString()), GameConfig.Bullets_Worksheet_ID),
+                    GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("D" + readStringCounter.ToString()), GameConfig.Bullets_Worksheet_ID),
+                    GoogleDocAPI.GetValue<float>(GameConfig.Doc_Name, new GDCell("E" + readStringCounter.ToString()), GameConfig.Bullets_Worksheet_ID),
+                    GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("F" + readStringCounter.ToString()), GameConfig.Bullets_Worksheet_ID),
+                    GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("G" + readStringCounter.ToString()), GameConfig.Bullets_Worksheet_ID),
+                    GoogleDocAPI.GetValue<float>(GameConfig.Doc_Name, new GDCell("H" + readStringCounter.ToString()), GameConfig.Bullets_Worksheet_ID)
                 );
                 _Bullets.Add(i, bulletTemplate);
                 readStringCounter++;

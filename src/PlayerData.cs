@@ -266,7 +266,7 @@ public class PlayerData : SA_Singleton<PlayerData>
         SetStacksCounts();
 
         _player = new ZomBeesPlayer(_DataLoader);
-        for (int i = 1; i <= 75; i++)
+        for (int i = 1; i <= GameConfig.LEVELS_COUNT; i++)
         {
             LevelStatsTemplate level = new LevelStatsTemplate(i);
             if (_DataLoader.HasKey(LEVEL_STATUS + i.ToString()))
@@ -314,7 +314,7 @@ public class PlayerData : SA_Singleton<PlayerData>
 
     void Start()
     {
-        _configVersion = GoogleDocAPI.GetValue<int>("ZomBees Config", new GDCell("A2"));
+        _configVersion = GoogleDocAPI.GetValue<int>(GameConfig.Doc_Name, new GDCell("A2"));
     }
 
     void Update()

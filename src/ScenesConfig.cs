@@ -26,12 +26,12 @@ public class ScenesConfig : SA_Singleton<ScenesConfig>
 		{
 			GDCellRange scenesRange = new GDCellRange("A2", GDRanageDirection.Collumn);
 			
-			List<string> scenesNames = GoogleDocAPI.GetList<string>("ZomBees Config", scenesRange, "Scenes");
+			List<string> scenesNames = GoogleDocAPI.GetList<string>(GameConfig.Doc_Name, scenesRange, GameConfig.Scenes_Worksheet_Name);
 				
 			int current_cell = 2;
 			foreach(string scene_name in scenesNames)
 			{
-				string scene_file = GoogleDocAPI.GetValue<string>("ZomBees Config", new GDCell("B" + current_cell.ToString()), 2108237143);
+				string scene_file = GoogleDocAPI.GetValue<string>(GameConfig.Doc_Name, new GDCell("B" + current_cell.ToString()), GameConfig.Scenes_Worksheet_ID);
 				_Scenes.Add(scene_name, scene_file);
 				
 				current_cell++;
