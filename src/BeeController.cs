@@ -505,7 +505,7 @@ public class BeeController : MonoBehaviour, ICharacter, IDamageSystem, IWeapon, 
 		this.characterTemplateInitial = new CharacterTemplate( charTemplate );
 		this.characterTemplate = new CharacterTemplate( charTemplate );
 
-		damage_taken_threshold = (int)((float)characterTemplateInitial.health * (float)characterTemplateInitial.boost_remove_threshold / 100f);       
+		damage_taken_threshold = (int)((float)characterTemplateInitial.health * characterTemplateInitial.boost_remove_threshold / 100f);       
 
 		this.weaponTemplateInitial = new WeaponTemplate ( weaponTemplate );
 		this.weaponTemplate = new WeaponTemplate( weaponTemplateInitial );

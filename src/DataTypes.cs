@@ -99,10 +99,7 @@ public class DropTemplate
         int randomValue = UnityEngine.Random.Range(1, 101);
         var cumulativeRate = 0;
 
-        int prevValue = 0;
         DropType resultType = DropType.HealthRegain;
-        
-        int index = 0;
 
         foreach (var type in randomTypeRates.Keys)
         {
@@ -112,7 +109,6 @@ public class DropTemplate
                 resultType = type;
                 break;
             }
-            index++;
         }
         return resultType;
     }

@@ -48,7 +48,6 @@ public class DropConfig : SA_Singleton<DropConfig> {
             int i = 2;
             GDCellRange range = new GDCellRange("A2", GDRanageDirection.Collumn);
             var types = GoogleDocAPI.GetList<string>(GameConfig.Doc_Name, range, GameConfig.DropSettings_Worksheet_Name);
-            int j = 0;
             foreach (var type in types) {
                 var levelRange = GoogleDocAPI.GetValue<string>(GameConfig.Doc_Name, new GDCell("B" + i.ToString()), GameConfig.DropSettings_Worksheet_ID);
                 var lowProb = GoogleDocAPI.GetValue<float>(GameConfig.Doc_Name, new GDCell("C" + i.ToString()), GameConfig.DropSettings_Worksheet_ID);
