@@ -17,7 +17,7 @@ public class EnemyController : MonoBehaviour, ICharacter, IDamageSystem, ICharac
 
 	private int enemyLevelID;
 
-	protected Rigidbody playerRigidbody;
+	protected Rigidbody enemyRigidbody;
 	protected Animator anim;
 	private float move_blend;
 
@@ -324,8 +324,8 @@ public class EnemyController : MonoBehaviour, ICharacter, IDamageSystem, ICharac
             navAgent = GetComponent<NavMeshAgent>(); 
 		if(anim == null)
 			anim = GetComponent<Animator>();
-        if(playerRigidbody == null)
-            playerRigidbody = GetComponent<Rigidbody>();
+        if(enemyRigidbody == null)
+            enemyRigidbody = GetComponent<Rigidbody>();
 
 		shadow = null;
 
@@ -374,7 +374,7 @@ public class EnemyController : MonoBehaviour, ICharacter, IDamageSystem, ICharac
                 navAgent.enabled = state;
 		}
 
-		playerRigidbody.isKinematic = state;
+		enemyRigidbody.isKinematic = state;
 
         gameObject.SetActive(state);
 

@@ -221,10 +221,10 @@ public class LevelMapController : MonoBehaviour
                 string title = "daily_warning_title";
                 string message = "daily_warning_message";
 
-                string localRidTitle = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(title);
-                string localRidMessage = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(message);
+                string localizedTitle = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(title);
+                string localizedMessage = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(message);
 
-                _dailyWarningMessage.Show(localRidMessage, localRidTitle, false);
+                _dailyWarningMessage.Show(localizedMessage, localizedTitle, false);
             }
         }
     }
