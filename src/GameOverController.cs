@@ -127,7 +127,7 @@ public class GameOverController : MonoBehaviour {
                 _audioSource.PlayOneShot(scoreAudioClip);
             }
           
-            if (Mathf.Abs(score_output - (float)_scoreController.score) <= 2f * score_step) {
+            if (Mathf.Abs(score_output - _scoreController.score) <= 2f * score_step) {
                 scoreTextResults.text = _scoreController.score.ToString();
                 _audioSource.Stop();
                 isShowScore = false;

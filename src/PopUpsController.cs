@@ -350,7 +350,7 @@ public class PopUpsController : SA_Singleton<PopUpsController>
         if(_levelUpPopUp == null)
         {
             GameObject prefab = Resources.Load("LevelupPopup") as GameObject;
-            _levelUpPopUp = ((GameObject)Instantiate(prefab)).GetComponent<ScreenMessage>();
+            _levelUpPopUp = Instantiate(prefab).GetComponent<ScreenMessage>();
 
              if(_levelUpPopUp == null)
              {
