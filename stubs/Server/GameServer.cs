@@ -72,11 +72,11 @@ public static class GameServer
 
     private static void Handle(HttpListenerContext context)
     {
-        JsonElement data = Settings();
+        JsonElement settings = Settings();
         byte[] body;
         if (context.Request.HttpMethod == "GET")
         {
-            body = Convert.FromBase64String(data.GetProperty("campaign").GetProperty("image").GetString());
+            body = Convert.FromBase64String(settings.GetProperty("campaign").GetProperty("image").GetString());
             context.Response.ContentType = "image/png";
         }
         else
@@ -88,7 +88,7 @@ public static class GameServer
             lock (players)
             {
                 Received.Add(new KeyValuePair<string, string>(id, request.GetProperty("data").GetRawText()));
-                answer = Answer(id, request.GetProperty("data"), data);
+                answer = Answer(id, request.GetProperty("data"), settings);
             }
             if (answer == null) context.Response.StatusCode = 404;
             string json = JsonSerializer.Serialize(answer ?? new Dictionary<string, object>());
