@@ -59,7 +59,6 @@ public class UM_InAppPurchaseManager : SA_Singleton<UM_InAppPurchaseManager> {
 
 public class GoogleProductTemplate {
 
-	public string SKU;
 	public long PriceAmountMicros;
 	public string PriceCurrencyCode;
 }
@@ -81,7 +80,6 @@ public class AndroidInventory {
 		}
 
 		GoogleProductTemplate product = new GoogleProductTemplate();
-		product.SKU = sku;
 		product.PriceAmountMicros = _prices[sku];
 		product.PriceCurrencyCode = "USD";
 		return product;

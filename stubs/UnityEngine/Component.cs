@@ -1,6 +1,5 @@
 // Stand-in for the engine's Component, Behaviour and MonoBehaviour: messages, Invoke and
 // coroutines run through EngineHost.
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -22,8 +21,6 @@ namespace UnityEngine
         public bool CompareTag(string value) { return gameObject.tag == value; }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 
@@ -52,27 +49,21 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine, null); }
+        public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
 
         public Coroutine StartCoroutine(string methodName)
         {
             IEnumerator routine = (IEnumerator)EngineHost.Call(this, methodName, null, false);
-            return EngineHost.StartCoroutine(this, routine, methodName);
+            return EngineHost.StartCoroutine(this, routine);
         }
 
         public void StopCoroutine(Coroutine routine) { EngineHost.StopCoroutines(this, c => c == routine); }
-
-        public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(this, c => c.routine == routine); }
-
-        public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, c => c.methodName == methodName); }
 
         public void StopAllCoroutines() { EngineHost.StopCoroutines(this, c => true); }
 
         public void Invoke(string methodName, float time) { EngineHost.Invoke(this, methodName, time); }
 
         public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
-
-        public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
     }
 
     public class YieldInstruction { }
@@ -81,7 +72,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal object waitingOn;
         internal float resumeAt;
         internal int lastFrame;

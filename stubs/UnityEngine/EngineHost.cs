@@ -357,7 +357,7 @@ namespace UnityEngine
         {
             if (!(c is MonoBehaviour)) return null;
             object result = Call(c, name, value, hasValue);
-            if (result is IEnumerator) StartCoroutine((MonoBehaviour)c, (IEnumerator)result, name);
+            if (result is IEnumerator) StartCoroutine((MonoBehaviour)c, (IEnumerator)result);
             return result;
         }
 
@@ -430,10 +430,10 @@ namespace UnityEngine
             }
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
-            Coroutine co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            Coroutine co = new Coroutine { owner = owner, routine = routine };
             coroutines.Add(co);
             Advance(co);
             return co;
@@ -468,7 +468,7 @@ namespace UnityEngine
             object current = co.routine.Current;
             co.waitingOn = current;
             if (current is WaitForSeconds) co.resumeAt = Time.time + ((WaitForSeconds)current).seconds;
-            else if (current is IEnumerator) co.waitingOn = StartCoroutine(co.owner, (IEnumerator)current, null) ?? new Coroutine { done = true };
+            else if (current is IEnumerator) co.waitingOn = StartCoroutine(co.owner, (IEnumerator)current) ?? new Coroutine { done = true };
         }
 
         private static bool IsReady(Coroutine co, bool endOfFrame)

@@ -31,12 +31,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Prefabs.Clone(original, null, null); }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Prefabs.Clone(original, position, rotation); }
-
-        public static Object Instantiate(Object original) { return Prefabs.Clone(original, null, null); }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Prefabs.Clone(original, position, rotation); }
-
         public static void Destroy(Object obj) { EngineHost.Destroy(obj); }
 
         public static void DontDestroyOnLoad(Object target)

@@ -174,7 +174,6 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
     }
 
@@ -313,8 +312,6 @@ namespace UnityEngine
 
         public bool isOnNavMesh { get { return enabled && gameObject.activeInHierarchy; } }
 
-        public Vector3 velocity { get; private set; }
-
         public bool SetDestination(Vector3 target)
         {
             if (!isOnNavMesh)
@@ -333,14 +330,12 @@ namespace UnityEngine
 
         internal void Walk(float dt)
         {
-            velocity = Vector3.zero;
             if (!enabled || isStopped || !hasPath) return;
             Vector3 offset = destination - transform.position;
             offset.y = 0f;
             if (offset.magnitude <= 0.01f) return;
             Vector3 step = Vector3.ClampMagnitude(offset, speed * dt);
             transform.position += step;
-            velocity = step / dt;
             transform.forward = offset;
         }
     }

@@ -57,11 +57,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { rect = rect, pivot = pivot, name = texture.name };
+            return new Sprite { rect = rect, name = texture.name };
         }
     }
 

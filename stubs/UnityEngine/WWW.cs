@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private static readonly HttpClient client = new HttpClient();
         private volatile bool _isDone;
@@ -46,8 +46,6 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting { get { return !_isDone; } }
-
-        public void Dispose() { }
 
         private async Task Send(HttpRequestMessage request)
         {

@@ -40,7 +40,6 @@ namespace UnityEngine
                 double ez = Math.Atan2(sy * m21 - cy * m01, cy * m00 - sy * m20);
                 return new Vector3(ToDegrees360(ex), ToDegrees360(ey), ToDegrees360(ez));
             }
-            set { this = Euler(value); }
         }
 
         private static float ToDegrees360(double radians) { return (float)(radians * 180.0 / Math.PI % 360.0 + 360.0) % 360f; }
