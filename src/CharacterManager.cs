@@ -251,7 +251,7 @@ public class CharacterManager : MonoBehaviour
 
             damage.Set(gun.damage, 0f, SA_Singleton<WeaponsConfig>.Instance.maxDamage);
             moveSpeed.Set(template.moveSpeed, 0f, SA_Singleton<CharactersConfig>.Instance.maxMoveSpeed);
-            health.Set((float)template.health, 0f, SA_Singleton<CharactersConfig>.Instance.maxHealth, string.Empty);
+            health.Set(template.health, 0f, SA_Singleton<CharactersConfig>.Instance.maxHealth, string.Empty);
             fireRate.Set(gun.fireRate, 0f, SA_Singleton<WeaponsConfig>.Instance.maxFireRate);
             // DPS divides fireRate by 60 before multiplying by damage, so fireRate 120 and damage
             // 10 give 20.
@@ -328,7 +328,7 @@ public class CharacterManager : MonoBehaviour
 				prefab.transform.position = Vector3.zero;
 			}
 
-            characters[id-1] = Instantiate(prefab) as GameObject;
+            characters[id-1] = Instantiate(prefab);
             characters[id-1].transform.parent = transform;
             characters[id-1].name = template.id;
             // The selection may have moved on during the delay.

@@ -294,7 +294,7 @@ public class CharacterStatsInfoController : MonoBehaviour
 				prefab.transform.position = Vector3.zero;
 			}
 			
-			GameObject character = Instantiate(prefab) as GameObject;
+			GameObject character = Instantiate(prefab);
 			character.transform.SetParent(transform);
 			characters.Add(id, character);
 			characters[id].transform.parent = transform;

@@ -32,7 +32,7 @@ public class LevelLoader : SA_Singleton<LevelLoader>
     {
         DontDestroyOnLoad(this.gameObject);
         GameObject loaderPrefab = Resources.Load("LoaderUI") as GameObject;
-        GameObject go = Instantiate(loaderPrefab) as GameObject;
+        GameObject go = Instantiate(loaderPrefab);
         loaderScreen = go.GetComponent<LoaderScreen>();
         if (loaderPrefab != null)
         {

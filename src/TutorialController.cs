@@ -195,7 +195,7 @@ public class TutorialController : MonoBehaviour {
     void ShowMessage(string text, string header, bool isPause) {
         if(screenMessage == null) {
             GameObject screenMessagePrefab = Resources.Load<GameObject>("JournalMessage");
-            GameObject screenMessageGO = GameObject.Instantiate(screenMessagePrefab) as GameObject;
+            GameObject screenMessageGO = GameObject.Instantiate(screenMessagePrefab);
             screenMessage = screenMessageGO.GetComponent<ScreenMessage>();
         }
         screenMessage.Show(text, header, new string[] { }, string.Empty, string.Empty, isPause);
