@@ -25,7 +25,7 @@ public class PlayerData : SA_Singleton<PlayerData>
     public bool UseAntiCheatToolkitPrefs;
     IPlayerDataLoader _DataLoader;
 
-    private const string _PlayerPrefsJournalIntroKey = "day1_intro_journal";
+    private const string _JournalIntroToken = "day1_intro_journal";
     private ZomBeesPlayer _player;
 
     private Dictionary<int, LevelStatsTemplate> _levelStats = new Dictionary<int, LevelStatsTemplate>();
@@ -1037,7 +1037,7 @@ public class PlayerData : SA_Singleton<PlayerData>
             screenMessageJournal = Instantiate(resource).GetComponent<ScreenMessage>();
         }
 
-        string message = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(_PlayerPrefsJournalIntroKey);
+        string message = SA_Singleton<LocalizationConfig>.Instance.GetWordByCurrentLocalization(_JournalIntroToken);
         string[] keyWords = new string[2] { "ZomBees", "ZomBee" };
         string color = "#FFD700";
         string title = "Intro";
