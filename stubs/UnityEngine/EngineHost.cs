@@ -160,9 +160,9 @@ namespace UnityEngine
 
         #region Objects
 
-        public static GameObject Build(string json) { return Spawn(Prefabs.Build(json), null, null); }
+        public static GameObject Build(string json) { return Spawn(Prefabs.Build(json)); }
 
-        internal static GameObject Spawn(GameObject asset, Vector3? position, Quaternion? rotation)
+        internal static GameObject Spawn(GameObject asset)
         {
             foreach (Transform t in asset.GetComponentsInChildren<Transform>(true))
             {
@@ -171,8 +171,6 @@ namespace UnityEngine
                 Register(go);
                 foreach (Component c in go.components) RegisterOnly(c);
             }
-            if (position.HasValue) asset.transform.position = position.Value;
-            if (rotation.HasValue) asset.transform.rotation = rotation.Value;
             if (asset.activeInHierarchy) ActivateTree(asset);
             return asset;
         }

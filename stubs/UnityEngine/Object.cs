@@ -29,7 +29,7 @@ namespace UnityEngine
 
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Prefabs.Clone(original, null, null); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Prefabs.Clone(original); }
 
         public static void Destroy(Object obj) { EngineHost.Destroy(obj); }
 
